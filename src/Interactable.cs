@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace CosmicIntern
+{
+    public abstract class Interactable : MonoBehaviour
+    {
+        public abstract string Prompt { get; }
+        public abstract void Interact(PlayerInteractor player);
+        /// <summary>
+        /// Higher values presumably win when several points compete; the default is 0.
+        /// </summary>
+        public virtual int Priority => 0;
+        /// <summary>
+        /// Zero by default; overriding types may set their own reach.
+        /// </summary>
+        public virtual float Reach => 0f;
+    }
+}
