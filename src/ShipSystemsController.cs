@@ -3,35 +3,6 @@ using UnityEngine;
 
 namespace CosmicIntern
 {
-    /// <summary>
-    /// Total is a count marker, not a real system; it must stay last.
-    /// </summary>
-    public enum SystemId
-    {
-        Engines,
-        Gravity,
-        Lights,
-        Power,
-        Communications,
-        OxygenFilters,
-        FireSuppression,
-        Acceleration,
-        EscapePods,
-        MainSectionDetach,
-        CargoJettison,
-        GasCloudPropulsion,
-        AbortSelfDestruct,
-        Total
-    }
-
-    public enum ExpiryOutcome
-    {
-        Lose,
-        LoseCargo,
-        CrewEvacuates,
-        DetachMainSection
-    }
-
     [Serializable]
     public class SystemDefinition
     {
