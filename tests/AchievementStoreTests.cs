@@ -12,8 +12,6 @@ namespace CosmicIntern.Tests
         {
             var prefs = Path.GetTempFileName();
             EngineHost.SetPrefsFile(prefs);
-            EngineHost.RegisterScene("Empty", () => { });
-            EngineHost.Boot(typeof(AchievementStore).Assembly);
             var announced = 0;
             AchievementStore.Unlocked += entry => announced++;
 

@@ -65,7 +65,7 @@ namespace UnityEngine
         }
 
         static bool Serialized(FieldInfo f, bool engine) =>
-            !f.IsNotSerialized && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)
+            (f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly && !typeof(Delegate).IsAssignableFrom(f.FieldType)
             && (engine || f.IsPublic || f.GetCustomAttribute<SerializeField>() != null);
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
@@ -101,7 +101,7 @@ namespace UnityEngine
             if (type.IsPrimitive || type.IsEnum) return value;
             if (type.IsGenericType && type.GetGenericTypeDefinition().Name.StartsWith("UnityEvent")) return Activator.CreateInstance(type);
             if (type.Assembly == typeof(object).Assembly && !type.IsValueType) return Skip;
-            if (!type.IsSerializable && type.Assembly != typeof(Object).Assembly) return Skip;
+            if ((type.Attributes & TypeAttributes.Serializable) == 0 && type.Assembly != typeof(Object).Assembly) return Skip;
             var clone = type.IsValueType ? value : Activator.CreateInstance(type, true);
             if (!type.IsValueType) CopyFieldsPlain(value, clone, map);
             return clone;

@@ -178,8 +178,8 @@ namespace UnityEngine.InputSystem
 
         // Parsed lazily from json; owner tells whether the parse belongs to this object (a field-by-field
         // copy would otherwise share the original's actions and their enabled state).
-        List<InputActionMap> maps;
-        InputActionAsset owner;
+        [NonSerialized] List<InputActionMap> maps;
+        [NonSerialized] InputActionAsset owner;
 
         public static InputActionAsset FromJson(string json)
         {
