@@ -23,9 +23,9 @@ namespace CosmicIntern
         public static string Text(bool includeTitle) =>
             (includeTitle ? "<size=96><b>" + Loc.T("game.title") + "</b></size>\n\n\n" : "")
             + "<color=#F2B25E>" + Loc.T("credits.design") + "</color>\n"
-            + "<size=40>" + Loc.T("credits.designerName") + "</size>\n\n\n"
+            + "<size=40>" + Loc.T("credits.person1") + "</size>\n\n\n"
             + "<color=#F2B25E>" + Loc.T("credits.code") + "</color>\n"
-            + "<size=40>" + Loc.T("credits.programmerName") + "</size>\n\n\n"
+            + "<size=40>" + Loc.T("credits.person2") + "</size>\n\n\n"
             + "<color=#F2B25E>" + Loc.T("credits.music") + "</color>\n"
             + "<size=34>Qatar by EuGenius Music | https://www.eugeniusmusic.com</size>\n"
             + "Royalty Free Music by https://www.free-stock-music.com\n"

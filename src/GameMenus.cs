@@ -320,7 +320,7 @@ namespace CosmicIntern
         // Redraws the pause button label and the open page in the new language.
         void Relocalize()
         {
-            Text label = pauseButton ? pauseButton.GetComponentInChildren<Text>() : null;
+            Text label = pauseButton ? pauseButton.GetComponentInChildren<Text>(true) : null;
             if (label)
                 label.text = Loc.T("menu.pauseButton");
             // A closed overlay has nothing to redraw; the open page is rebuilt from scratch with
