@@ -56,7 +56,9 @@ namespace CosmicIntern.Example
                 case SystemId.Cooling: return new Vector2(-51.5f, 9.5f);          // Hub (the reactor)
                 case SystemId.Acceleration: return new Vector2(-70f, 3f);         // Port
                 case SystemId.EscapePods: return new Vector2(-50.5f, 23.5f);      // North, the pod room
-                case SystemId.MainSectionDetach: return new Vector2(-50.5f, 3.5f); // Hub, by the command passage
+                // By the command passage, just outside the doors (above the way through): closed, they
+                // hide it from a captain inside.
+                case SystemId.MainSectionDetach: return new Vector2(-45.8f, 8.4f);
                 case SystemId.CargoJettison: return new Vector2(-51.5f, -16.5f);  // South, above the crate
                 default: return HubRoom;
             }
