@@ -10,9 +10,8 @@ namespace UnityEngine.InputSystem
     public enum Key
     {
         None,
-        Space, Enter, Tab, Backspace, Escape, LeftShift,
+        Space, Enter, Escape,
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Digit0, Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9,
         LeftArrow, RightArrow, UpArrow, DownArrow,
         NumpadEnter,
     }
@@ -288,14 +287,13 @@ namespace UnityEngine.InputSystem
             return null;
         }
 
-        /// <summary>"&lt;Keyboard&gt;/upArrow" -> Key.UpArrow, "&lt;Keyboard&gt;/1" -> Key.Digit1; other devices give false.</summary>
+        /// <summary>"&lt;Keyboard&gt;/upArrow" -> Key.UpArrow; other devices and unknown keys give false.</summary>
         static bool TryKey(string path, out Key key)
         {
             key = Key.None;
             const string prefix = "<Keyboard>/";
             if (path == null || !path.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) return false;
             string control = path.Substring(prefix.Length).Trim();
-            if (control.Length == 1 && char.IsDigit(control[0])) control = "Digit" + control;
             if (control.Length == 0 || char.IsDigit(control[0]) || control[0] == '-' || control[0] == '+') return false;
             return Enum.TryParse(control, true, out key) && key != Key.None && Enum.IsDefined(typeof(Key), key);
         }

@@ -92,7 +92,7 @@ namespace UnityEngine
         public static Vector3 up => new Vector3(0f, 1f, 0f);
 
         internal float sqrMagnitude => x * x + y * y + z * z;
-        public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+        internal float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 
         public Vector3 normalized
         {
@@ -111,7 +111,7 @@ namespace UnityEngine
             return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
         }
 
-        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        internal static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
         internal static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
         internal static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
@@ -194,7 +194,7 @@ namespace UnityEngine
             return d >= 360f ? 0f : d;
         }
 
-        public static Quaternion Inverse(Quaternion q)
+        internal static Quaternion Inverse(Quaternion q)
         {
             float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
             if (n <= 0f) return identity;
@@ -443,21 +443,21 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_width = width; m_height = height; }
         public Rect(Vector2 position, Vector2 size) { m_x = position.x; m_y = position.y; m_width = size.x; m_height = size.y; }
 
-        public float x => m_x;
-        public float y => m_y;
+        internal float x => m_x;
+        internal float y => m_y;
         public float width => m_width;
         public float height => m_height;
-        public float xMin => Math.Min(m_x, m_x + m_width);
-        public float xMax => Math.Max(m_x, m_x + m_width);
-        public float yMin => Math.Min(m_y, m_y + m_height);
-        public float yMax => Math.Max(m_y, m_y + m_height);
-        public Vector2 position => new Vector2(m_x, m_y);
+        internal float xMin => Math.Min(m_x, m_x + m_width);
+        internal float xMax => Math.Max(m_x, m_x + m_width);
+        internal float yMin => Math.Min(m_y, m_y + m_height);
+        internal float yMax => Math.Max(m_y, m_y + m_height);
+        internal Vector2 position => new Vector2(m_x, m_y);
         public Vector2 size => new Vector2(m_width, m_height);
         public Vector2 center => new Vector2(m_x + m_width / 2f, m_y + m_height / 2f);
-        public Vector2 min => new Vector2(xMin, yMin);
-        public Vector2 max => new Vector2(xMax, yMax);
+        internal Vector2 min => new Vector2(xMin, yMin);
+        internal Vector2 max => new Vector2(xMax, yMax);
 
-        public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        internal bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 
         public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 
@@ -490,9 +490,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) { rng = new System.Random(seed); }
+        static readonly System.Random rng = new System.Random();
 
         // 0..1, both ends inclusive.
         public static float value => (float)(rng.Next() / (double)(int.MaxValue - 1));
