@@ -26,7 +26,12 @@ namespace CosmicIntern.Tests
             Host.Wait(0.5f);
         }
 
-        public virtual void Dispose() => File.Delete(prefs);
+        /// <summary>Fails a test in which a script threw (the stand-in reports each to standard error).</summary>
+        public virtual void Dispose()
+        {
+            File.Delete(prefs);
+            Assert.Equal(0, EngineHost.Exceptions);
+        }
 
         /// <summary>What the screen shows, one text a line.</summary>
         protected static string Screen => string.Join("\n", Host.Texts().Select(t => t.text));

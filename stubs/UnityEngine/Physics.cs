@@ -9,7 +9,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        internal float distance;
     }
 
     public struct ContactFilter2D
@@ -175,7 +174,7 @@ namespace UnityEngine
             foreach (var hit in hits.OrderBy(h => h.Value))
             {
                 if (n == results.Length) break;
-                results[n++] = new RaycastHit2D { collider = hit.Key, distance = hit.Value };
+                results[n++] = new RaycastHit2D { collider = hit.Key };
             }
             return n;
         }
