@@ -303,16 +303,14 @@ namespace CosmicIntern.Example
 
             // ---------------------------------------------------------------- HUD (UiBuilder) and the links between the parts
             var ui = UiBuilder.Build(camera);
-            var canvasRect = ui.canvasRect ? ui.canvasRect : ui.canvas.GetComponent<RectTransform>();
+            var canvasRect = ui.canvasRect;
             game.hud = ui.hud;
             game.panelWindow = ui.panelWindow;
             game.minigames = ui.minigames;
             progress.hud = ui.hud;
             ui.hud.game = game;
             ui.hud.player = interactor;
-            if (ui.minigames) ui.minigames.game = game;
-            // GameMenus builds its own pause button in Awake and replaces this reference.
-            menus.pauseButton = ui.pauseButton;
+            ui.minigames.game = game;
 
             var template = ui.indicatorTemplate;
             if (template)

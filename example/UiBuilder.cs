@@ -12,12 +12,11 @@ namespace CosmicIntern.Example
         public PanelWindow panelWindow;
         public ShipMinigameRunner minigames;
         public DirectionIndicator indicatorTemplate;
-        public Button pauseButton;
     }
 
     /// <summary>
     /// Builds the HUD canvas of the game's scene: the GameHud with its texts and plates, the result
-    /// screen, one DirectionIndicator template, a pause button, the PanelWindow (four slots, four
+    /// screen, one DirectionIndicator template, the PanelWindow (four slots, four
     /// command module views) and the ShipMinigameRunner with one template per fault system.
     /// Everything is laid out on the 1600 x 1000 overlay (origin bottom-left, one unit a pixel).
     /// </summary>
@@ -46,12 +45,11 @@ namespace CosmicIntern.Example
             parts.canvas = canvas;
             parts.canvasRect = canvasRect;
 
-            // Sibling order = draw and raycast order: HUD plates, indicators, pause button, panel
+            // Sibling order = draw and raycast order: HUD plates, indicators, panel
             // window, minigame window, and the result screen over everything.
             var hud = BuildHud(canvasObject, canvasRect);
             parts.hud = hud;
             parts.indicatorTemplate = BuildIndicator(canvasRect, camera);
-            parts.pauseButton = BuildPauseButton(canvasRect);
             parts.panelWindow = BuildPanelWindow(canvasRect);
             parts.minigames = BuildMinigames(canvasRect);
             BuildResult(canvasRect, hud);
@@ -147,14 +145,6 @@ namespace CosmicIntern.Example
             indicator.target = null;
             visual.gameObject.SetActive(false);
             return indicator;
-        }
-
-        static Button BuildPauseButton(RectTransform canvas)
-        {
-            // Top centre, 166 x 42 (centre (800, 968)); hidden until GameMenus shows it.
-            var button = UiKit.Btn("Pause button", canvas, new Vector2(0f, -32f), new Vector2(166f, 42f), "II   PAUSE", 22, new Color(0f, 0f, 0f, 0.75f), Paper, new Vector2(0.5f, 1f));
-            button.gameObject.SetActive(false);
-            return button;
         }
 
         // ------------------------------------------------------------------ panel window
