@@ -50,13 +50,7 @@ namespace CosmicIntern.Example
 
         static Text ChildText(Transform parent, Vector2 size, string text, int fontSize)
         {
-            var label = UiKit.Txt("Label", parent, Vector2.zero, size, text, fontSize, Paper);
-            var rect = label.rectTransform;
-            rect.anchorMin = Vector2.zero;
-            rect.anchorMax = Vector2.one;
-            rect.offsetMin = Vector2.zero;
-            rect.offsetMax = Vector2.zero;
-            return label;
+            return UiKit.Filling(UiKit.Txt("Label", parent, Vector2.zero, size, text, fontSize, Paper));
         }
 
         // Lights: four lanes (Q W E R) in a 440 x 320 track centred at screen (800, 460),

@@ -587,7 +587,7 @@ namespace CosmicIntern.Example
         }
 
         /// <summary>Blank placeholder art: a 4 x 4 blank texture as a sprite (100 pixels a unit).</summary>
-        static Sprite Blank()
+        internal static Sprite Blank()
         {
             var texture = new Texture2D(4, 4, TextureFormat.RGBA32, false);
             return UnityEngine.Sprite.Create(texture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100f);

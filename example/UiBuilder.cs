@@ -271,8 +271,7 @@ namespace CosmicIntern.Example
 
         internal static void Begin()
         {
-            var texture = new Texture2D(4, 4, TextureFormat.RGBA32, false);
-            Blank = Sprite.Create(texture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100f);
+            Blank = SceneBuilder.Blank();
             font = GameFont.Main;
         }
 
@@ -331,13 +330,19 @@ namespace CosmicIntern.Example
             var image = Img(name, parent, position, size, color, true, anchor);
             var button = image.gameObject.AddComponent<Button>();
             button.targetGraphic = image;
-            var text = Txt("Label", image.transform, Vector2.zero, size, label, fontSize, textColor);
+            Filling(Txt("Label", image.transform, Vector2.zero, size, label, fontSize, textColor));
+            return button;
+        }
+
+        /// <summary>Stretches a text over its parent.</summary>
+        internal static Text Filling(Text text)
+        {
             var rect = text.rectTransform;
             rect.anchorMin = Vector2.zero;
             rect.anchorMax = Vector2.one;
             rect.offsetMin = Vector2.zero;
             rect.offsetMax = Vector2.zero;
-            return button;
+            return text;
         }
     }
 }
