@@ -189,9 +189,7 @@ namespace CosmicIntern.Example
             barrier.size = new Vector2(0.6f, DoorHeight);
             door.barrier = barrier;
             door.visual = SpriteAt(doorObject.transform, "Door art", DoorPosition, new Vector2(0.6f, DoorHeight), Color.white, 60);
-            // The command section is walled along its outline (ShipLayout.mainSection) except for
-            // its left edge, the doorway the barrier closes: the doors are the section's one exit.
-            CommandSectionWalls(layout.mainSection);
+            ShipWalls(layout);
 
             // ---------------------------------------------------------------- captain
             var captainObject = Node("Captain", null, CaptainStart);
@@ -482,39 +480,61 @@ namespace CosmicIntern.Example
         }
 
         /// <summary>
-        /// Walls along the command section outline, just outside it, leaving out the edge from the
-        /// last point back to the first (x -44, y 4 to 9.2), where the doors are. A straight edge
-        /// gets one box; a slanted one a staircase of boxes 1.5 units a piece (reaching at most
-        /// about 0.5 units inside). Few colliders, since every physics query visits them all. The
-        /// other rooms have no walls.
+        /// Walls the whole ship along its floor (ShipLayout.OnShipFloor): the ship is cut into
+        /// half-unit cells, and each run of blocked cells along a row is one
+        /// box, carried on through the rows above while they repeat it (few colliders, since every
+        /// physics query visits them all). Floor just outside the command section's outline is
+        /// blocked too, except at its doorway (the edge from its last point back to its first),
+        /// so the doors stay its one way out.
         /// </summary>
-        static void CommandSectionWalls(Vector2[] outline)
+        static void ShipWalls(ShipLayout layout)
         {
-            var walls = new GameObject("Command Section Walls").transform;
-            var center = Vector2.zero;
-            foreach (var p in outline) center += p;
-            center /= outline.Length;
-            const float thickness = 0.6f, piece = 1.5f, overlap = 0.1f;
-            for (int i = 0; i + 1 < outline.Length; i++)
+            const float cell = 0.5f;
+            var walls = new GameObject("Ship Walls").transform;
+            var min = layout.ringCenter - Vector2.one * (layout.ringRadius + layout.ringHalfWidth);
+            var max = layout.ringCenter + Vector2.one * (layout.ringRadius + layout.ringHalfWidth);
+            foreach (var room in layout.rooms)
             {
-                var a = outline[i];
-                var b = outline[i + 1];
-                var edge = b - a;
-                var normal = new Vector2(-edge.y, edge.x).normalized;
-                if (Vector2.Dot(normal, (a + b) * 0.5f - center) < 0f) normal = -normal;
-                bool straight = Mathf.Abs(edge.x) < 0.01f || Mathf.Abs(edge.y) < 0.01f;
-                int count = straight ? 1 : Mathf.Max(1, Mathf.CeilToInt(edge.magnitude / piece));
-                for (int k = 0; k < count; k++)
+                min = Vector2.Min(min, room.center - room.halfSize);
+                max = Vector2.Max(max, room.center + room.halfSize);
+            }
+            min -= Vector2.one * cell;
+            int columns = Mathf.CeilToInt((max.x - min.x) / cell) + 2, rows = Mathf.CeilToInt((max.y - min.y) / cell) + 2;
+            var section = layout.mainSection;
+            Vector2 doorTop = section[0], doorBottom = section[section.Length - 1];
+            bool Blocked(Vector2 p)
+            {
+                if (!layout.OnShipFloor(p)) return true;
+                if (layout.InMainSection(p)) return false;
+                var along = Mathf.Clamp01(Vector2.Dot(p - doorBottom, doorTop - doorBottom) / (doorTop - doorBottom).sqrMagnitude);
+                if (Vector2.Distance(p, Vector2.Lerp(doorBottom, doorTop, along)) <= cell) return false;
+                foreach (var step in new[] { Vector2.left, Vector2.right, Vector2.up, Vector2.down })
+                    if (layout.InMainSection(p + step * cell)) return true;
+                return false;
+            }
+            // Runs still open, by their first and last column, with the row they began on.
+            var open = new Dictionary<(int, int), int>();
+            void Close((int first, int last) run, int top)
+            {
+                var size = new Vector2(run.last - run.first + 1, top - open[run]) * cell;
+                var wall = Node("Wall " + walls.childCount, walls, min + new Vector2(run.first, open[run]) * cell + size * 0.5f);
+                wall.AddComponent<BoxCollider2D>().size = size;
+                open.Remove(run);
+            }
+            for (int y = 0; y <= rows; y++)
+            {
+                var runs = new HashSet<(int, int)>();
+                for (int x = 0; y < rows && x < columns; x++)
                 {
-                    var from = Vector2.Lerp(a, b, k / (float)count);
-                    var to = Vector2.Lerp(a, b, (k + 1) / (float)count);
-                    // The box spans the piece of edge and the same piece pushed outwards, so it
-                    // covers the edge itself (and its corners) and reaches a little inside on a slant.
-                    var min = Vector2.Min(Vector2.Min(from, to), Vector2.Min(from + normal * thickness, to + normal * thickness));
-                    var max = Vector2.Max(Vector2.Max(from, to), Vector2.Max(from + normal * thickness, to + normal * thickness));
-                    var wall = Node("Wall " + i + "." + k, walls, (min + max) * 0.5f);
-                    wall.AddComponent<BoxCollider2D>().size = max - min + Vector2.one * overlap;
+                    if (!Blocked(min + new Vector2(x + 0.5f, y + 0.5f) * cell)) continue;
+                    var first = x;
+                    while (x + 1 < columns && Blocked(min + new Vector2(x + 1.5f, y + 0.5f) * cell)) x++;
+                    runs.Add((first, x));
                 }
+                foreach (var run in new List<(int, int)>(open.Keys))
+                    if (!runs.Contains(run)) Close(run, y);
+                foreach (var run in runs)
+                    if (!open.ContainsKey(run)) open[run] = y;
             }
         }
 

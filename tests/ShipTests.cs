@@ -71,6 +71,17 @@ namespace CosmicIntern.Tests
             Host.Wait(0.8f);
             Assert.True(start.x - At.x > 0.4f && Mathf.Abs(At.y - start.y) < 0.05f, "acceleration drifted the captain by " + (At - start));
             Assert.All(game.crew, member => Assert.True(member.externalVelocity.x < -1f));
+
+            // Walls stand along the floor's edge outside the command section too, and stop the drift.
+            var layout = game.layout;
+            Place(layout.rooms[2].center);   // the south room
+            Host.Wait(3f);
+            var stop = At;
+            Host.Wait(0.5f);
+            Assert.True(At == stop && layout.OnShipFloor(At), "the drift carried the captain to " + At);
+            game.systems.Repair(SystemId.Acceleration);
+            Hold(Key.S, 3f);
+            Assert.True(layout.OnShipFloor(At) && At.y > layout.rooms[2].center.y - 8f, "S walked the captain off the floor to " + At);
         }
 
         [Fact]

@@ -27,6 +27,14 @@ namespace UnityEngine
         internal bool Live => this && enabled && gameObject.activeInHierarchy;
         internal abstract Vector2 Extents { get; }
         internal abstract bool Overlaps(Collider2D other, Vector2 shift);
+
+        /// <summary>Whether the two bounding boxes come within <paramref name="reach"/> of each other.</summary>
+        internal bool Near(Collider2D other, float reach)
+        {
+            Vector2 d = other.Center - Center, e = Extents + other.Extents + Vector2.one * reach;
+            return Math.Abs(d.x) <= e.x && Math.Abs(d.y) <= e.y;
+        }
+
         internal abstract float Enter(Vector2 a, Vector2 b);
 
         public Bounds bounds => new Bounds(Center, Extents * 2);
@@ -123,13 +131,16 @@ namespace UnityEngine
         {
             var hits = new Dictionary<Collider2D, float>();
             var dir = direction.normalized;
-            var own = Own;
             var steps = Math.Max(1, (int)Math.Ceiling(distance / 0.05f));
-            for (var i = 0; i <= steps; i++)
-                foreach (var mine in own)
-                    foreach (var other in Physics2D.Solid(mine, contactFilter.useTriggers))
-                        if (!hits.ContainsKey(other) && mine.Overlaps(other, dir * (distance * i / steps)))
-                            hits[other] = distance * i / steps;
+            foreach (var mine in Own)
+                foreach (var other in Physics2D.Solid(mine, contactFilter.useTriggers).Where(o => mine.Near(o, distance)))
+                    for (var i = 0; i <= steps; i++)
+                    {
+                        var at = distance * i / steps;
+                        if (!mine.Overlaps(other, dir * at)) continue;
+                        if (!hits.TryGetValue(other, out var first) || at < first) hits[other] = at;
+                        break;
+                    }
             return Physics2D.Fill(hits, results);
         }
 
@@ -139,9 +150,9 @@ namespace UnityEngine
             if (bodyType == RigidbodyType2D.Kinematic) { position += linearVelocity * dt; return; }
             linearVelocity += Vector2.down * (9.81f * gravityScale * dt);
             var move = linearVelocity * dt;
-            var own = Own;
-            bool Blocked(Vector2 shift) => own.Any(mine => Physics2D.Solid(mine, false)
-                .Any(other => mine.Overlaps(other, shift) && !mine.Overlaps(other, Vector2.zero)));
+            var near = Own.Select(mine => (mine, others: Physics2D.Solid(mine, false).Where(o => mine.Near(o, move.magnitude)).ToArray())).ToArray();
+            bool Blocked(Vector2 shift) => near.Any(n => n.others
+                .Any(other => n.mine.Overlaps(other, shift) && !n.mine.Overlaps(other, Vector2.zero)));
             var v = linearVelocity;
             if (Blocked(new Vector2(move.x, 0))) { move.x = 0; v.x = 0; }
             if (Blocked(move)) { move.y = 0; v.y = 0; }
