@@ -25,6 +25,12 @@ namespace CosmicIntern.Example
 
         public static bool Quit => EngineHost.QuitRequested;
 
+        /// <summary>The window closes: the game quits as Unity's player quits it.</summary>
+        public static void Close() => Application.Quit();
+
+        /// <summary>The window loses or regains focus.</summary>
+        public static void Focus(bool focused) => EngineHost.SetFocus(focused);
+
         public static void Wait(float seconds)
         {
             for (var i = Math.Max(1, (int)Math.Round(seconds * FramesPerSecond)); i > 0 && !Quit; i--) EngineHost.Frame();
@@ -129,6 +135,7 @@ namespace CosmicIntern.Example
                 case "click": Click(F(1), F(2)); return null;
                 case "drag": Drag(F(1), F(2), F(3), F(4)); return null;
                 case "screen": return Screen();
+                case "focus": Focus(parts[1] == "on"); return null;
                 default: return "unknown command: " + line;
             }
         }

@@ -74,6 +74,7 @@ namespace CosmicIntern.Example
         static ShipMinigame Gravity(Transform holder)
         {
             var game = Root<GravityMinigame>(holder, "Gravity Minigame", "W A S D / Keep the sphere inside the green center.");
+            game.stableSeconds = 3f;   // as the rules book's Gravity page says
             var field = UiKit.Img("Field", game.transform, new Vector2(0f, -10f), Vector2.one * game.fieldSize, Dark);
             game.boundary = field.rectTransform;
             game.safeZone = UiKit.Img("Safe zone", field.transform, Vector2.zero, Vector2.one * game.safeRadius * 2f, new Color(0.2f, 0.85f, 0.55f, 0.5f)).rectTransform;

@@ -4,7 +4,8 @@ namespace CosmicIntern.Example
 {
     /// <summary>
     /// Plays the game's scene on the engine stand-in: reads one command a line from standard input
-    /// (wait S, press K, hold K S, click X Y, drag X1 Y1 X2 Y2, screen) until its end or the game quits.
+    /// (wait S, press K, hold K S, click X Y, drag X1 Y1 X2 Y2, screen, focus off|on) until its end or
+    /// the game quits; the end of the input closes the window.
     /// </summary>
     public static class Program
     {
@@ -17,6 +18,7 @@ namespace CosmicIntern.Example
                 var output = Host.Run(line);
                 if (output != null) Console.WriteLine(output);
             }
+            Host.Close();
         }
     }
 }

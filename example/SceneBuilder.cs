@@ -245,9 +245,7 @@ namespace CosmicIntern.Example
             var motion = effectsObject.AddComponent<ShipMotionEffects>();
             motion.systems = systems;
             motion.player = movement;
-            // streakMaterial stays empty: AccelerationStreaks then switches itself off (no drawing here).
-            var streaks = cameraObject.AddComponent<AccelerationStreaks>();
-            streaks.motion = motion;
+            motion.streakMaterial = new Material(Shader.Find("Sprites/Default")) { name = "Acceleration streaks" };
 
             var visuals = effectsObject.AddComponent<ShipVisualEffects>();
             visuals.systems = systems;

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using CosmicIntern.Example;
 using UnityEngine;
@@ -61,6 +63,11 @@ namespace CosmicIntern.Tests
             Host.Wait(0.2f);
             var values = Lines.Where(l => l.EndsWith("%")).ToArray();
             Assert.Equal(new[] { "25%", "70%", "50%" }, values);
+
+            Slide("MASTER VOLUME", 0.25f, 0.5f);   // then the window closes, still on this page
+            Host.Close();
+            Restart();
+            Assert.Equal(0.5f, AudioListener.volume, 2);
         }
 
         [Fact]
@@ -81,7 +88,7 @@ namespace CosmicIntern.Tests
             Assert.Equal("Почините пульт 1: расставьте модули по гнёздам", game.hud.objectiveText.text);
             Assert.Equal("СУХОЙ", intact.text);
 
-            // Issue 4: the pause button was hidden while the language changed, yet reads the new label.
+            // The pause button was hidden while the language changed, yet reads the new label.
             Click("←  НАЗАД");
             Host.Wait(0.2f);
             Click("ПРОДОЛЖИТЬ");
@@ -97,6 +104,14 @@ namespace CosmicIntern.Tests
             Host.Wait(0.2f);
             Assert.Contains("SETTINGS", Lines);
             Assert.Equal("INTACT", intact.text);
+
+            // Before the player's first choice, a Ukrainian system starts in Russian.
+            File.Delete(prefs);
+            var system = CultureInfo.CurrentUICulture;
+            CultureInfo.CurrentUICulture = new CultureInfo("uk-UA");
+            try { Restart(); }
+            finally { CultureInfo.CurrentUICulture = system; }
+            Assert.Contains("ИГРАТЬ", Lines);
         }
 
         [Fact]
@@ -186,6 +201,11 @@ namespace CosmicIntern.Tests
             Assert.Contains("RESUME", Lines);
             Click("RESUME");
             Assert.False(GameMenus.Instance.IsOpen);
+            Host.Focus(false);   // the window loses focus
+            Host.Focus(true);
+            Host.Wait(0.2f);
+            Assert.Contains("RESUME", Lines);
+            Click("RESUME");
 
             Press(Key.Escape);
             Host.Wait(0.2f);

@@ -39,6 +39,7 @@ namespace CosmicIntern.Tests
         public void GravityWinByHoldingTheBallInTheMovingZone()
         {
             var gravity = Open<GravityMinigame>(SystemId.Gravity);
+            Assert.Contains("HOLD IN THE ZONE / 3.0s", Screen);   // the rules book's three seconds
             Vector2 ball = gravity.ball.anchoredPosition, zone = gravity.safeZone.anchoredPosition;
             for (int frame = 0; frame < 900 && game.minigames.IsOpen; frame++)
             {

@@ -313,7 +313,7 @@ namespace CosmicIntern.Tests
         }
 
         [Fact]
-        public void FaultsDimTheLightsFoamTheDeckPulseTheWarningsAndLightTheModules()
+        public void FaultsDimTheLightsFoamTheDeckStreakTheViewPulseTheWarningsAndLightTheModules()
         {
             var systems = Play().systems;
             var effects = Find<ShipVisualEffects>();
@@ -330,6 +330,12 @@ namespace CosmicIntern.Tests
             systems.Activate(SystemId.FireSuppression);
             Host.Wait(0.05f);
             Assert.True(effects.foam.activeSelf);
+            var streaks = Camera.main.GetComponentsInChildren<MeshRenderer>(true);
+            Assert.Equal(2, streaks.Length);
+            Assert.All(streaks, band => Assert.False(band.enabled));
+            systems.Activate(SystemId.Acceleration);
+            Host.Wait(0.05f);
+            Assert.All(streaks, band => Assert.True(band.enabled));
 
             var warnings = new[] { (SystemId.EscapePods, effects.escapePodWarning, effects.podIndicators[0]),
                 (SystemId.MainSectionDetach, effects.sectionDetachWarning, effects.detachIndicators[0]),
@@ -358,6 +364,7 @@ namespace CosmicIntern.Tests
             Host.Wait(0.05f);
             Assert.Equal(1f, effects.globalLight.intensity);
             Assert.False(effects.playerLight.enabled || effects.foam.activeSelf);
+            Assert.All(streaks, band => Assert.False(band.enabled));
             Assert.All(warnings, w => Assert.False(w.Item2.activeSelf));
             Assert.All(All<ModuleArtwork>(), art => Assert.False(art.alarmLight.enabled));
         }

@@ -381,22 +381,22 @@ namespace UnityEngine
         internal static int exceptions;
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        internal static MethodInfo Method(Type type, string name)
+        internal static MethodInfo Method(Type type, string name, int parameters = 0)
         {
             if (methods.TryGetValue((type, name), out var found)) return found;
             for (var t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameters);
             return methods[(type, name)] = found;
         }
 
-        internal static void Send(Component c, string message)
+        internal static void Send(Component c, string message, params object[] args)
         {
-            var m = Method(c.GetType(), message);
+            var m = Method(c.GetType(), message, args.Length);
             if (m == null) return;
             try
             {
-                var result = m.Invoke(c, null);
+                var result = m.Invoke(c, args);
                 if (result is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
             }
             catch (TargetInvocationException e) { Report(e.InnerException); }
@@ -462,10 +462,10 @@ namespace UnityEngine
             .Where(b => b && b.awoken && b.enabled)
             .OrderBy(Order);
 
-        internal static void Call(string message)
+        internal static void Call(string message, params object[] args)
         {
             foreach (var b in Running().ToArray())
-                if (b && b.enabled && b.go.activeInHierarchy) Send(b, message);
+                if (b && b.enabled && b.go.activeInHierarchy) Send(b, message, args);
         }
 
         internal static void Frame()
@@ -616,6 +616,8 @@ namespace UnityEngine
         public static void PressPointer() => EventSystems.EventSystem.SetPointerDown(true);
         public static void ReleasePointer() => EventSystems.EventSystem.SetPointerDown(false);
         public static void SetPrefsFile(string path) => PlayerPrefs.SetFile(path);
+        /// <summary>The window loses or regains focus: OnApplicationFocus to every running script.</summary>
+        public static void SetFocus(bool focused) => Engine.Call("OnApplicationFocus", focused);
         public static bool QuitRequested { get; internal set; }
         /// <summary>Exceptions the scripts threw since boot (each also printed to standard error).</summary>
         public static int Exceptions => Engine.exceptions;

@@ -26,7 +26,15 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isPlaying => true;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
+        /// <summary>The machine's UI language (languages the scripts don't name are Unknown).</summary>
+        public static SystemLanguage systemLanguage => System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName switch
+        {
+            "be" => SystemLanguage.Belarusian,
+            "en" => SystemLanguage.English,
+            "ru" => SystemLanguage.Russian,
+            "uk" => SystemLanguage.Ukrainian,
+            _ => SystemLanguage.Unknown,
+        };
 
         public static void Quit()
         {
