@@ -6,9 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.UI;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 
@@ -76,8 +74,6 @@ namespace CosmicIntern.Example
             camera.orthographicSize = 8f;
             var follow = cameraObject.GetComponent<CameraFollow>();
 
-            new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule));
-
             // ---------------------------------------------------------------- game logic
             var gameObject = new GameObject("Game");
             var game = gameObject.AddComponent<GameManager>();
@@ -85,18 +81,13 @@ namespace CosmicIntern.Example
             var progress = gameObject.AddComponent<GameProgressController>();
             var systems = gameObject.AddComponent<ShipSystemsController>();
             var layout = gameObject.AddComponent<ShipLayout>();
-            var director = gameObject.AddComponent<CutsceneDirector>();
             var audio = gameObject.AddComponent<GameAudio>();
             var intro = gameObject.AddComponent<IntroDialogue>();
-            gameObject.AddComponent<CrewEvacuation>();
-            gameObject.AddComponent<ShipFoam>();
-            gameObject.AddComponent<TubeTracker>();
 
             game.timer = timer;
             game.progress = progress;
             game.systems = systems;
             game.layout = layout;
-            game.director = director;
 
             timer.game = game;
             timer.duration = 300f;
@@ -176,13 +167,11 @@ namespace CosmicIntern.Example
             var modules = new List<RepairModule>();
             foreach (var id in FaultSystems)
                 modules.Add(Module(moduleRoot, id, ModulePosition(id), systems, catalog));
-            var doorControl = modules.Find(m => m.system == SystemId.MainDoors);
 
             // ---------------------------------------------------------------- main doors
             var doorObject = Node("Main Doors", null, DoorPosition);
             var door = doorObject.AddComponent<Door>();
             door.systems = systems;
-            door.emergencyControl = doorControl;
             var barrierObject = Node("Barrier", doorObject.transform, DoorPosition);
             var barrier = barrierObject.AddComponent<BoxCollider2D>();
             // Spans the whole passage into the command section (its outline is x -44, y 4 to 9.2).
@@ -205,7 +194,7 @@ namespace CosmicIntern.Example
             interactor.game = game;
             captainObject.AddComponent<DepthSort>();
             Ensure<SortingGroup>(captainObject);
-            Figure(captainObject.transform, "Visual", new Color(0.95f, 0.75f, 0.3f));
+            Figure(captainObject.transform, "Visual", new[] { new Color(0.95f, 0.75f, 0.3f) });
             var playerLight = LightAt(captainObject.transform, "Player Light", CaptainStart, 3f, 1f, new Color(1f, 0.95f, 0.85f));
             playerLight.enabled = false;
             follow.target = captainObject.transform;
@@ -277,10 +266,10 @@ namespace CosmicIntern.Example
             menus.bubblesSound = Silent("Menu bubbles");
             menus.moduleArt = catalog;
             // Prefab-like figures the menu draws as UI images; kept inactive so they are not in play.
-            var menuIntern = Figure(menusObject.transform, "Intern (menu figure)", new Color(0.85f, 0.3f, 0.25f));
+            var menuIntern = Figure(menusObject.transform, "Intern (menu figure)", new[] { new Color(0.85f, 0.3f, 0.25f) }).gameObject;
             menuIntern.SetActive(false);
             menus.menuCharacter = menuIntern;
-            var ruleCaptain = Figure(menusObject.transform, "Captain (rules figure)", new Color(0.95f, 0.75f, 0.3f));
+            var ruleCaptain = Figure(menusObject.transform, "Captain (rules figure)", new[] { new Color(0.95f, 0.75f, 0.3f) }).gameObject;
             ruleCaptain.SetActive(false);
             menus.ruleCaptain = ruleCaptain;
             menus.ruleArrow = Blank();
@@ -299,7 +288,6 @@ namespace CosmicIntern.Example
 
             // ---------------------------------------------------------------- HUD (UiBuilder) and the links between the parts
             var ui = UiBuilder.Build(camera);
-            var canvasRect = ui.canvasRect;
             game.hud = ui.hud;
             game.panelWindow = ui.panelWindow;
             game.minigames = ui.minigames;
@@ -308,22 +296,14 @@ namespace CosmicIntern.Example
             ui.hud.player = interactor;
             ui.minigames.game = game;
 
+            // One indicator a module: the template points at the first, its copies at the others
+            // (the HUD copies one more as the panel guide).
             var template = ui.indicatorTemplate;
-            if (template)
+            foreach (var module in modules)
             {
-                // The HUD clones the template as the panel guide, so it needs the camera and canvas too.
-                template.worldCamera = camera;
-                template.canvas = canvasRect;
-                foreach (var module in modules)
-                {
-                    var indicator = UnityEngine.Object.Instantiate(template, template.transform.parent);
-                    indicator.name = "Direction Indicator " + module.system;
-                    indicator.panelGuide = false;
-                    indicator.target = module;
-                    indicator.worldCamera = camera;
-                    indicator.canvas = canvasRect;
-                    indicator.gameObject.SetActive(true);
-                }
+                var indicator = module == modules[0] ? template : UnityEngine.Object.Instantiate(template, template.transform.parent);
+                indicator.name = "Direction Indicator " + module.system;
+                indicator.target = module;
             }
         }
 
@@ -357,8 +337,6 @@ namespace CosmicIntern.Example
                 panel.slots[i] = new PanelSlot { expectedSystem = expected[i] };
                 panel.moduleDefinitions[i] = new CommandModule((number - 1) * 4 + i + 1, expected[i]);
             }
-            // Reversed: no slot starts with its own module.
-            panel.initialModuleOrder = new[] { 3, 2, 1, 0 };
             var box = go.AddComponent<BoxCollider2D>();
             box.size = new Vector2(1.6f, 1f);
             go.AddComponent<DepthSort>();
@@ -434,47 +412,43 @@ namespace CosmicIntern.Example
             member.waypoints = points;
 
             // The visual: variant looks (only the chosen one active) and five animated limbs.
-            var visual = new GameObject("Visual").transform;
-            visual.SetParent(go.transform, false);
-            visual.localPosition = new Vector3(0f, 0.45f, 0f);
-            var looks = new GameObject[4];
-            var lookColors = new[]
+            var looks = new[]
             {
                 new Color(0.85f, 0.3f, 0.25f), new Color(0.3f, 0.6f, 0.85f),
                 new Color(0.4f, 0.75f, 0.4f), new Color(0.8f, 0.7f, 0.3f),
             };
-            for (int i = 0; i < looks.Length; i++)
-            {
-                var look = LocalSprite(visual, "Look " + i, new Vector3(0f, 0f, 0f), new Vector2(0.6f, 0.8f), lookColors[i], 10);
-                looks[i] = look.gameObject;
-                looks[i].SetActive(i == variant);
-            }
+            var visual = Figure(go.transform, "Visual", looks, variant);
             var locomotion = visual.gameObject.AddComponent<CrewLocomotion>();
-            locomotion.leftArm = LocalSprite(visual, "Left Arm", new Vector3(-0.32f, 0.05f, 0f), new Vector2(0.14f, 0.45f), lookColors[variant], 9).transform;
-            locomotion.rightArm = LocalSprite(visual, "Right Arm", new Vector3(0.32f, 0.05f, 0f), new Vector2(0.14f, 0.45f), lookColors[variant], 11).transform;
-            locomotion.leftLeg = LocalSprite(visual, "Left Leg", new Vector3(-0.14f, -0.5f, 0f), new Vector2(0.16f, 0.4f), lookColors[variant], 9).transform;
-            locomotion.rightLeg = LocalSprite(visual, "Right Leg", new Vector3(0.14f, -0.5f, 0f), new Vector2(0.16f, 0.4f), lookColors[variant], 11).transform;
-            locomotion.helmet = LocalSprite(visual, "Helmet", new Vector3(0f, 0.55f, 0f), new Vector2(0.55f, 0.5f), new Color(0.8f, 0.9f, 1f, 0.7f), 12).transform;
+            locomotion.leftArm = visual.GetChild(0);
+            locomotion.rightArm = visual.GetChild(1);
+            locomotion.leftLeg = visual.GetChild(2);
+            locomotion.rightLeg = visual.GetChild(3);
+            locomotion.helmet = visual.GetChild(4);
             locomotion.phaseOffset = variant * 0.23f;
             var appearance = visual.gameObject.AddComponent<CrewAppearance>();
-            appearance.variants = looks;
+            appearance.variants = new GameObject[looks.Length];
+            for (int i = 0; i < looks.Length; i++) appearance.variants[i] = visual.GetChild(5 + i).gameObject;
             appearance.variant = variant;
             return member;
         }
 
-        /// <summary>A plain figure of sprite renderers (body, helmet, limbs), no scripts.</summary>
-        static GameObject Figure(Transform parent, string name, Color suit)
+        /// <summary>
+        /// A plain figure of sprite renderers, no scripts: arms, legs and helmet (children 0 to 4),
+        /// then a body per look, of which only the shown one is active; the limbs wear its colour.
+        /// </summary>
+        static Transform Figure(Transform parent, string name, Color[] looks, int shown = 0)
         {
             var root = new GameObject(name).transform;
             root.SetParent(parent, false);
             root.localPosition = new Vector3(0f, 0.45f, 0f);
-            LocalSprite(root, "Body", Vector3.zero, new Vector2(0.6f, 0.8f), suit, 10);
-            LocalSprite(root, "Left Arm", new Vector3(-0.32f, 0.05f, 0f), new Vector2(0.14f, 0.45f), suit, 9);
-            LocalSprite(root, "Right Arm", new Vector3(0.32f, 0.05f, 0f), new Vector2(0.14f, 0.45f), suit, 11);
-            LocalSprite(root, "Left Leg", new Vector3(-0.14f, -0.5f, 0f), new Vector2(0.16f, 0.4f), suit, 9);
-            LocalSprite(root, "Right Leg", new Vector3(0.14f, -0.5f, 0f), new Vector2(0.16f, 0.4f), suit, 11);
+            LocalSprite(root, "Left Arm", new Vector3(-0.32f, 0.05f, 0f), new Vector2(0.14f, 0.45f), looks[shown], 9);
+            LocalSprite(root, "Right Arm", new Vector3(0.32f, 0.05f, 0f), new Vector2(0.14f, 0.45f), looks[shown], 11);
+            LocalSprite(root, "Left Leg", new Vector3(-0.14f, -0.5f, 0f), new Vector2(0.16f, 0.4f), looks[shown], 9);
+            LocalSprite(root, "Right Leg", new Vector3(0.14f, -0.5f, 0f), new Vector2(0.16f, 0.4f), looks[shown], 11);
             LocalSprite(root, "Helmet", new Vector3(0f, 0.55f, 0f), new Vector2(0.55f, 0.5f), new Color(0.8f, 0.9f, 1f, 0.7f), 12);
-            return root.gameObject;
+            for (int i = 0; i < looks.Length; i++)
+                LocalSprite(root, "Look " + i, Vector3.zero, new Vector2(0.6f, 0.8f), looks[i], 10).gameObject.SetActive(i == shown);
+            return root;
         }
 
         /// <summary>

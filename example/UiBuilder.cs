@@ -6,8 +6,6 @@ namespace CosmicIntern.Example
     /// <summary>What the HUD/UI part of the scene hands back to the scene builder.</summary>
     public sealed class UiParts
     {
-        public Canvas canvas;
-        public RectTransform canvasRect;
         public GameHud hud;
         public PanelWindow panelWindow;
         public ShipMinigameRunner minigames;
@@ -42,8 +40,6 @@ namespace CosmicIntern.Example
             scaler.referenceResolution = new Vector2(1600, 1000);
             scaler.screenMatchMode = CanvasScaler.ScreenMatchMode.Expand;
             var canvasRect = (RectTransform)canvasObject.transform;
-            parts.canvas = canvas;
-            parts.canvasRect = canvasRect;
 
             // Sibling order = draw and raycast order: HUD plates, indicators, panel
             // window, minigame window, and the result screen over everything.
@@ -123,7 +119,7 @@ namespace CosmicIntern.Example
             root.gameObject.SetActive(false);
         }
 
-        // ------------------------------------------------------------------ indicator, pause
+        // ------------------------------------------------------------------ indicator
 
         static DirectionIndicator BuildIndicator(RectTransform canvas, Camera camera)
         {
@@ -292,14 +288,8 @@ namespace CosmicIntern.Example
         /// <summary>A rect filling its parent, pivot in the centre.</summary>
         internal static RectTransform Stretch(string name, Transform parent)
         {
-            var go = new GameObject(name, typeof(RectTransform));
-            var rect = (RectTransform)go.transform;
+            var rect = Filling((RectTransform)new GameObject(name, typeof(RectTransform)).transform);
             rect.SetParent(parent, false);
-            rect.anchorMin = Vector2.zero;
-            rect.anchorMax = Vector2.one;
-            rect.pivot = Centre;
-            rect.offsetMin = Vector2.zero;
-            rect.offsetMax = Vector2.zero;
             return rect;
         }
 
@@ -335,14 +325,14 @@ namespace CosmicIntern.Example
         }
 
         /// <summary>Stretches a text over its parent.</summary>
-        internal static Text Filling(Text text)
+        internal static T Filling<T>(T part) where T : Component
         {
-            var rect = text.rectTransform;
+            var rect = (RectTransform)part.transform;
             rect.anchorMin = Vector2.zero;
             rect.anchorMax = Vector2.one;
             rect.offsetMin = Vector2.zero;
             rect.offsetMax = Vector2.zero;
-            return text;
+            return part;
         }
     }
 }

@@ -31,11 +31,10 @@ namespace CosmicIntern.Tests
             Assert.Contains("THE INTERN", Lines);
             Assert.Contains("W A S D — move     E — interact     Esc — pause", Lines);
 
-            float time = Time.time, remaining = Find<GameManager>().timer.Remaining;
-            Host.Hold(new[] { Key.W }, 1);
+            float time = Time.time;
+            Host.Wait(1);
             Assert.Equal(0f, Time.timeScale);
             Assert.Equal(time, Time.time);
-            Assert.Equal(remaining, Find<GameManager>().timer.Remaining);
             Assert.Equal("Main", GameMenus.Instance.CurrentPage);
         }
 

@@ -70,7 +70,7 @@ namespace UnityEngine
 
         static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
-            for (var type = from.GetType(); type != null && type != typeof(Object); type = type.BaseType)
+            for (var type = from.GetType(); type != null && type != typeof(Object) && type != typeof(object); type = type.BaseType)
             {
                 var engine = type.Assembly == typeof(Object).Assembly;
                 foreach (var f in type.GetFields(Fields))
@@ -99,22 +99,11 @@ namespace UnityEngine
             }
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum) return value;
-            if (type.IsGenericType && type.GetGenericTypeDefinition().Name.StartsWith("UnityEvent")) return Activator.CreateInstance(type);
             if (type.Assembly == typeof(object).Assembly && !type.IsValueType) return Skip;
             if ((type.Attributes & TypeAttributes.Serializable) == 0 && type.Assembly != typeof(Object).Assembly) return Skip;
             var clone = type.IsValueType ? value : Activator.CreateInstance(type, true);
-            if (!type.IsValueType) CopyFieldsPlain(value, clone, map);
+            if (!type.IsValueType) CopyFields(value, clone, map);
             return clone;
-        }
-
-        static void CopyFieldsPlain(object from, object to, Dictionary<Object, Object> map)
-        {
-            for (var type = from.GetType(); type != null && type != typeof(object); type = type.BaseType)
-            {
-                var engine = type.Assembly == typeof(Object).Assembly;
-                foreach (var f in type.GetFields(Fields))
-                    if (Serialized(f, engine) && Copy(f.GetValue(from), map) is var v && v != Skip) f.SetValue(to, v);
-            }
         }
     }
 }

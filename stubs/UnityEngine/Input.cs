@@ -19,7 +19,6 @@ namespace UnityEngine.InputSystem
     /// <summary>The keyboard. There is always one; the host sets its keys and starts each frame.</summary>
     public class Keyboard
     {
-        static readonly object gate = new object();
         static readonly int count = MaxKey() + 1;
         static readonly bool[] wanted = new bool[count];
         static readonly bool[] wentDown = new bool[count];
@@ -29,7 +28,7 @@ namespace UnityEngine.InputSystem
 
         Keyboard()
         {
-            for (int i = 1; i < count; i++) controls[i] = new KeyControl((Key)i);
+            for (int i = 1; i < count; i++) controls[i] = new KeyControl();
         }
 
         static int MaxKey()
@@ -68,88 +67,66 @@ namespace UnityEngine.InputSystem
         {
             int i = (int)key;
             if (i <= 0 || i >= count) return;
-            lock (gate)
-            {
-                if (down && !wanted[i]) wentDown[i] = true;
-                wanted[i] = down;
-            }
+            if (down && !wanted[i]) wentDown[i] = true;
+            wanted[i] = down;
         }
 
         /// <summary>Host, once at the start of every frame: applies the keys set since the last frame.</summary>
         internal static void BeginFrame()
         {
-            lock (gate)
+            for (int i = 1; i < count; i++)
             {
-                for (int i = 1; i < count; i++)
-                {
-                    var c = instance.controls[i];
-                    bool was = c.pressed;
-                    c.pressed = wanted[i];
-                    c.pressedThisFrame = (c.pressed && !was) || wentDown[i];
-                    wentDown[i] = false;
-                }
+                var c = instance.controls[i];
+                bool was = c.pressed;
+                c.pressed = wanted[i];
+                c.pressedThisFrame = (c.pressed && !was) || wentDown[i];
+                wentDown[i] = false;
             }
         }
 
         /// <summary>Host, at boot: every key up, no pending presses.</summary>
         internal static void Reset()
         {
-            lock (gate)
-            {
-                Array.Clear(wanted, 0, count);
-                Array.Clear(wentDown, 0, count);
-                for (int i = 1; i < count; i++) { instance.controls[i].pressed = false; instance.controls[i].pressedThisFrame = false; }
-            }
+            Array.Clear(wanted, 0, count);
+            Array.Clear(wentDown, 0, count);
+            for (int i = 1; i < count; i++) { instance.controls[i].pressed = false; instance.controls[i].pressedThisFrame = false; }
         }
 
         internal static bool IsDown(Key key) { int i = (int)key; return i > 0 && i < count && instance.controls[i].pressed; }
     }
 
-    /// <summary>An action of an input actions asset; reads its value from its keyboard bindings.</summary>
+    /// <summary>An action of an input actions asset; reads its value from its keyboard 2D vector composites.</summary>
     public class InputAction
     {
         internal sealed class Composite
         {
-            public bool normalize = true;
             public readonly List<Key> up = new List<Key>(), down = new List<Key>(), left = new List<Key>(), right = new List<Key>();
         }
 
-        internal readonly string name, id, type;
-        internal readonly InputActionMap map;
+        internal readonly string name;
         internal readonly List<Composite> composites = new List<Composite>();
-        internal readonly List<Key> keys = new List<Key>();
         bool isEnabled;
 
-        internal InputAction(InputActionMap map, string name, string id, string type)
-        {
-            this.map = map; this.name = name; this.id = id; this.type = type;
-        }
+        internal InputAction(string name) { this.name = name; }
 
         public void Enable() => isEnabled = true;
         public void Disable() => isEnabled = false;
 
         public TValue ReadValue<TValue>() where TValue : struct
-        {
-            if (!isEnabled) return default;
-            if (typeof(TValue) == typeof(Vector2)) return (TValue)(object)ReadVector2();
-            if (typeof(TValue) == typeof(float)) return (TValue)(object)(AnyDown(keys) ? 1f : 0f);
-            return default;
-        }
+            => isEnabled && typeof(TValue) == typeof(Vector2) ? (TValue)(object)ReadVector2() : default;
 
+        /// <summary>The composites' sum, clamped and normalised (the 2D vector's default mode).</summary>
         Vector2 ReadVector2()
         {
             float x = 0f, y = 0f;
-            bool normalize = false;
             foreach (var c in composites)
             {
-                float cx = (AnyDown(c.right) ? 1f : 0f) - (AnyDown(c.left) ? 1f : 0f);
-                float cy = (AnyDown(c.up) ? 1f : 0f) - (AnyDown(c.down) ? 1f : 0f);
-                x += cx; y += cy;
-                if (c.normalize) normalize = true;
+                x += (AnyDown(c.right) ? 1f : 0f) - (AnyDown(c.left) ? 1f : 0f);
+                y += (AnyDown(c.up) ? 1f : 0f) - (AnyDown(c.down) ? 1f : 0f);
             }
             x = Math.Clamp(x, -1f, 1f);
             y = Math.Clamp(y, -1f, 1f);
-            if (normalize && (x != 0f || y != 0f))
+            if (x != 0f || y != 0f)
             {
                 float m = (float)Math.Sqrt(x * x + y * y);
                 x /= m; y /= m;
@@ -166,7 +143,7 @@ namespace UnityEngine.InputSystem
 
     internal sealed class InputActionMap
     {
-        public string name, id;
+        public string name;
         public readonly List<InputAction> actions = new List<InputAction>();
     }
 
@@ -198,18 +175,10 @@ namespace UnityEngine.InputSystem
             string mapName = null, actionName = wanted;
             int slash = wanted.IndexOf('/');
             if (slash >= 0) { mapName = wanted.Substring(0, slash); actionName = wanted.Substring(slash + 1); }
-            string wantedId = wanted.Trim('{', '}');
             foreach (var map in maps)
-            {
-                foreach (var action in map.actions)
-                {
-                    if (slash < 0 && !string.IsNullOrEmpty(action.id) && string.Equals(action.id.Trim('{', '}'), wantedId, StringComparison.OrdinalIgnoreCase))
-                        return action;
-                    if (string.Equals(action.name, actionName, StringComparison.OrdinalIgnoreCase)
-                        && (mapName == null || string.Equals(map.name, mapName, StringComparison.OrdinalIgnoreCase)))
-                        return action;
-                }
-            }
+                if (mapName == null || string.Equals(map.name, mapName, StringComparison.OrdinalIgnoreCase))
+                    foreach (var action in map.actions)
+                        if (string.Equals(action.name, actionName, StringComparison.OrdinalIgnoreCase)) return action;
             if (throwIfNotFound) throw new ArgumentException($"No action '{actionNameOrId}' in '{name}'", nameof(actionNameOrId));
             return null;
         }
@@ -226,11 +195,11 @@ namespace UnityEngine.InputSystem
             {
                 foreach (var m in mapsElement.EnumerateArray())
                 {
-                    var map = new InputActionMap { name = Str(m, "name"), id = Str(m, "id") };
+                    var map = new InputActionMap { name = Str(m, "name") };
                     maps.Add(map);
                     if (m.TryGetProperty("actions", out var actions) && actions.ValueKind == JsonValueKind.Array)
                         foreach (var a in actions.EnumerateArray())
-                            map.actions.Add(new InputAction(map, Str(a, "name"), Str(a, "id"), Str(a, "type")));
+                            map.actions.Add(new InputAction(Str(a, "name")));
                     if (m.TryGetProperty("bindings", out var bindings) && bindings.ValueKind == JsonValueKind.Array)
                         ReadBindings(map, bindings);
                 }
@@ -248,15 +217,8 @@ namespace UnityEngine.InputSystem
                 if (Bool(b, "isComposite"))
                 {
                     composite = null;
-                    string kind = path, args = "";
-                    int paren = path.IndexOf('(');
-                    if (paren >= 0) { kind = path.Substring(0, paren); args = path.Substring(paren).Replace(" ", ""); }
-                    if (action != null && (kind.Equals("2DVector", StringComparison.OrdinalIgnoreCase) || kind.Equals("Dpad", StringComparison.OrdinalIgnoreCase)))
-                    {
-                        // Mode 0 (digital normalised) is the default; modes 1 and 2 leave the vector as it is.
-                        composite = new InputAction.Composite { normalize = !(args.Contains("mode=1") || args.Contains("mode=2")) };
-                        action.composites.Add(composite);
-                    }
+                    if (action != null && path.StartsWith("2DVector", StringComparison.OrdinalIgnoreCase))
+                        action.composites.Add(composite = new InputAction.Composite());
                     continue;
                 }
                 if (Bool(b, "isPartOfComposite"))
@@ -272,18 +234,13 @@ namespace UnityEngine.InputSystem
                     continue;
                 }
                 composite = null;
-                if (action != null && TryKey(path, out var key)) action.keys.Add(key);
             }
         }
 
-        static InputAction FindIn(InputActionMap map, string nameOrId)
+        static InputAction FindIn(InputActionMap map, string name)
         {
-            if (string.IsNullOrEmpty(nameOrId)) return null;
-            string id = nameOrId.Trim('{', '}');
             foreach (var a in map.actions)
-                if (string.Equals(a.name, nameOrId, StringComparison.OrdinalIgnoreCase)
-                    || (!string.IsNullOrEmpty(a.id) && string.Equals(a.id.Trim('{', '}'), id, StringComparison.OrdinalIgnoreCase)))
-                    return a;
+                if (string.Equals(a.name, name, StringComparison.OrdinalIgnoreCase)) return a;
             return null;
         }
 
@@ -322,9 +279,7 @@ namespace UnityEngine.InputSystem.Controls
     /// <summary>One key of the keyboard.</summary>
     public class KeyControl : ButtonControl
     {
-        internal readonly Key key;
-
-        internal KeyControl(Key key) { this.key = key; }
+        internal KeyControl() { }
     }
 }
 

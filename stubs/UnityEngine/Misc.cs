@@ -114,7 +114,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-        internal static readonly Dictionary<int, Vector4> globals = new Dictionary<int, Vector4>();
 
         public static Shader Find(string name) => new Shader { name = name };
         public static int PropertyToID(string name)
@@ -122,7 +121,7 @@ namespace UnityEngine
             if (!ids.TryGetValue(name, out var id)) ids[name] = id = ids.Count + 1;
             return id;
         }
-        public static void SetGlobalVector(int nameID, Vector4 value) => globals[nameID] = value;
+        public static void SetGlobalVector(int nameID, Vector4 value) { }
     }
 
     public class Material : Object
@@ -143,22 +142,15 @@ namespace UnityEngine
     {
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        internal int width, height;
     }
 
+    /// <summary>A texture keeps no pixels here: nothing is drawn.</summary>
     public sealed class Texture2D : Texture
     {
-        Color[] pixels;
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) { }
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
-        {
-            this.width = width;
-            this.height = height;
-            pixels = new Color[width * height];
-        }
-
-        public void SetPixels(Color[] colors) => pixels = (Color[])colors.Clone();
-        public void SetPixels32(Color32[] colors) => pixels = colors.Select(c => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f)).ToArray();
+        public void SetPixels(Color[] colors) { }
+        public void SetPixels32(Color32[] colors) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
     }
 

@@ -20,9 +20,8 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
-        public Vector2 offset { get; set; }
 
-        internal Vector2 Center => transform.TransformPoint(offset);
+        internal Vector2 Center => transform.position;
         internal Rigidbody2D Body => GetComponentInParent<Rigidbody2D>(true);
         internal bool Live => this && enabled && gameObject.activeInHierarchy;
         internal abstract Vector2 Extents { get; }

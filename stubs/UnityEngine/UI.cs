@@ -354,7 +354,7 @@ namespace UnityEngine.EventSystems
     {
         static Vector2 pointer, pressAt;
         static bool down, wasDown, dragging;
-        static GameObject hovered, pressed, dragTarget, sliding;
+        static GameObject hovered, dragTarget, sliding;
         static Button clickButton;
 
         public static EventSystem current { get; private set; }
@@ -373,7 +373,7 @@ namespace UnityEngine.EventSystems
 
         internal static void MovePointer(Vector2 screenPoint) => pointer = screenPoint;
         internal static void SetPointerDown(bool value) => down = value;
-        internal static void ResetPointer() { down = wasDown = dragging = false; hovered = pressed = dragTarget = sliding = null; clickButton = null; current = null; }
+        internal static void ResetPointer() { down = wasDown = dragging = false; hovered = dragTarget = sliding = null; clickButton = null; current = null; }
 
         static void Safe(Action action)
         {
@@ -429,7 +429,6 @@ namespace UnityEngine.EventSystems
             if (down && !wasDown)
             {
                 pressAt = pointer;
-                pressed = over;
                 clickButton = Handler<Button>(over);
                 dragTarget = Chain(over).FirstOrDefault(g => g.GetComponent<IDragHandler>() != null || g.GetComponent<IBeginDragHandler>() != null);
                 var selectable = Handler<Selectable>(over);
@@ -458,7 +457,7 @@ namespace UnityEngine.EventSystems
                 var button = clickButton;
                 if (button && Handler<Button>(over) == button && button.interactable && button.isActiveAndEnabled)
                     Safe(() => button.onClick.Invoke());
-                pressed = dragTarget = sliding = null;
+                dragTarget = sliding = null;
                 clickButton = null;
                 dragging = false;
             }
