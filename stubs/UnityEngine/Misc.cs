@@ -124,13 +124,13 @@ namespace UnityEngine
         public static void SetGlobalVector(int nameID, Vector4 value) { }
     }
 
+    /// <summary>A material keeps no shader properties here: nothing is drawn.</summary>
     public class Material : Object
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public Material(Shader shader) { this.shader = shader; name = shader ? shader.name : "Material"; }
         public Shader shader { get; set; }
-        public bool HasProperty(string name) => floats.ContainsKey(name);
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0;
+        public bool HasProperty(string name) => false;
+        public float GetFloat(string name) => 0;
     }
 
     public sealed class Font : Object
