@@ -132,6 +132,7 @@ namespace CosmicIntern
             if (State != CrewState.Boarded) return;
             SetVisible(true);
             State = CrewState.Panic;
+            runningRoute = false;
             body.bodyType = originalBodyType;
         }
 

@@ -686,7 +686,7 @@ namespace CosmicIntern
             foreach (var panel in game.progress.panels) if (panel) Carry(panel.transform);
             foreach (var module in FindObjectsByType<RepairModule>()) Carry(module.transform);
             foreach (var canvas in FindObjectsByType<Canvas>())
-                if (canvas.renderMode == RenderMode.WorldSpace && (!section || !canvas.transform.IsChildOf(section))) canvas.enabled = false;
+                if (canvas.renderMode == RenderMode.WorldSpace && !canvas.transform.IsChildOf(detached)) canvas.enabled = false;
             foreach (var light in FindObjectsByType<Light2D>())
                 if (light.lightType != Light2D.LightType.Global && !light.GetComponentInParent<RepairModule>() && !light.GetComponentInParent<ControlPanel>() && !light.GetComponentInParent<PlayerMovement>())
                     Carry(light.transform);

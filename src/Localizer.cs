@@ -38,8 +38,7 @@ namespace CosmicIntern
             known.Clear();
             SceneManager.sceneLoaded -= OnSceneLoaded;
             SceneManager.sceneLoaded += OnSceneLoaded;
-            // Unlike sceneLoaded, this subscription is not removed first, so each run of Init adds
-            // another Refresh handler.
+            Loc.Changed -= Refresh;
             Loc.Changed += Refresh;
         }
 

@@ -36,9 +36,10 @@ namespace CosmicIntern
 
         private void Start()
         {
-            // GameManager is read from this same GameObject; when it is absent Update returns
-            // straight away and no foam is shown.
+            // GameManager is read from this same GameObject; when it is absent Start and Update
+            // return straight away and no foam is shown.
             game = GetComponent<GameManager>();
+            if (!game) return;
             root = new GameObject("Extinguisher Foam").transform;
 
             var sprites = new[]

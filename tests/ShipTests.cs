@@ -139,9 +139,16 @@ namespace CosmicIntern.Tests
             Assert.All(crew, m => Assert.True(Vector2.Distance(m.transform.position, layout.podBoardingPoint) < 1f));
             Assert.All(crew, m => Assert.All(m.GetComponentsInChildren<SpriteRenderer>(), r => Assert.False(r.enabled)));
 
+            // Out of the pod, a member starts its round again from the waypoint nearest to it, not
+            // from the one it was heading for (loop[2]) when it left.
+            port.transform.position = loop[0];
+            port.ComeOutOfPod();
+            Host.Wait(0.2f);
+            Assert.True(port.transform.position.y > loop[0].y + 0.1f, "heading on from " + port.transform.position);
+
             game.systems.Repair(SystemId.EscapePods);
             Host.Wait(0.5f);
-            Assert.All(crew, m => Assert.Equal(CrewState.Returning, m.State));
+            Assert.All(crew, m => Assert.Equal(m == port ? CrewState.Panic : CrewState.Returning, m.State));
             Assert.Contains(port.GetComponentsInChildren<SpriteRenderer>(), r => r.enabled);
             Assert.True(Vector2.Distance(port.transform.position, layout.podBoardingPoint) > 10f, "still at " + port.transform.position);
 
