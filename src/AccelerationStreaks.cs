@@ -82,13 +82,13 @@ namespace CosmicIntern
         void LateUpdate()
         {
             if (bands == null) return;
-            float active = motion && motion.isActiveAndEnabled ? motion.Intensity : 0f;
+            float intensity = motion && motion.isActiveAndEnabled ? motion.Intensity : 0f;
             float halfHeight = view.orthographicSize;
             float halfWidth = halfHeight * view.aspect;
             foreach (Band band in bands)
             {
                 // Below an intensity of 0.001 the band is hidden and its streaks do not move.
-                band.renderer.enabled = active > 0.001f;
+                band.renderer.enabled = intensity > 0.001f;
                 if (!band.renderer.enabled) continue;
                 for (int i = 0; i < band.streaks.Length; i++)
                 {
@@ -96,13 +96,13 @@ namespace CosmicIntern
                     // Scroll speed is scaled by the screen width, so a speed of 18 at full
                     // intensity moves 18 world units per second whatever the zoom; Repeat wraps x
                     // back into 0 to 1.4.
-                    streak.x = Mathf.Repeat(streak.x - band.speed * (0.4f + 0.6f * active) * Time.deltaTime / (halfWidth * 2f), 1.4f);
+                    streak.x = Mathf.Repeat(streak.x - band.speed * (0.4f + 0.6f * intensity) * Time.deltaTime / (halfWidth * 2f), 1.4f);
                     band.streaks[i] = streak;
                     // x of 0 maps to -1.4 half widths, off the left edge, and 1.4 maps to 1.4 half
                     // widths, off the right edge.
                     float x = (streak.x * 2f - 1.4f) * halfWidth;
                     float y = (streak.y * 2f - 1f) * halfHeight;
-                    float length = streak.z * (0.5f + 0.5f * active);
+                    float length = streak.z * (0.5f + 0.5f * intensity);
                     float half = streak.w;
                     int vertex = i * 4;
                     band.vertices[vertex] = new Vector3(x, y - half, 0f);
@@ -111,7 +111,7 @@ namespace CosmicIntern
                     band.vertices[vertex + 3] = new Vector3(x + length, y - half, 0f);
                     // Streaks near the vertical middle fade to 35% alpha and those at the top or
                     // bottom edge reach full opacity.
-                    Color color = new Color(1f, 1f, 1f, band.opacity * active * Mathf.Lerp(0.35f, 1f, Mathf.Abs(streak.y * 2f - 1f)));
+                    Color color = new Color(1f, 1f, 1f, band.opacity * intensity * Mathf.Lerp(0.35f, 1f, Mathf.Abs(streak.y * 2f - 1f)));
                     for (int j = 0; j < 4; j++) band.colors[vertex + j] = color;
                 }
                 band.mesh.vertices = band.vertices;

@@ -51,7 +51,7 @@ namespace CosmicIntern
             stateLamp.color = module.Identified ? indicator : new Color(.52f, .59f, .65f);
             if (verificationPlate) { verificationPlate.color = module.Identified ? new Color(indicator.r*0.4f, indicator.g*0.4f, indicator.b*0.4f, 0.96f) : Color.clear; targetLabel.color = module.Identified ? Color.white : new Color(.065f,.077f,.081f); stateLabel.color = module.Identified ? indicator : new Color(.25f,.24f,.22f); }
             if (verificationOutline) { verificationOutline.enabled = module.Identified; verificationOutline.effectColor = indicator; }
-            // The scan button starts hidden; it can only be used on an unidentified module while
+            // The scan button stays hidden; it could only be used on an unidentified module while
             // charges remain.
             scanButton.gameObject.SetActive(false); scanButton.interactable = !module.Identified && window.Current.DiagnosticsRemaining > 0;
             dragLabel.text = window.Current.Repaired ? Loc.T("module.secured") : "";

@@ -39,7 +39,7 @@ namespace CosmicIntern
         {
             var go = new GameObject("Credits Roll", typeof(RectTransform), typeof(Canvas),
                 typeof(CanvasScaler), typeof(GraphicRaycaster));
-            // Sorting order 5800 puts the roll above the other overlay canvases.
+            // Sorting order 5800 puts the roll above the menu and cutscene canvases.
             go.transform.SetParent(parent, false); var canvas = go.GetComponent<Canvas>(); canvas.renderMode = RenderMode.ScreenSpaceOverlay; canvas.sortingOrder = 5800;
             // Expand keeps the whole 1600 by 1000 reference area visible at any aspect ratio.
             var scaler = go.GetComponent<CanvasScaler>(); scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize; scaler.referenceResolution = new Vector2(1600, 1000); scaler.screenMatchMode = CanvasScaler.ScreenMatchMode.Expand;
@@ -104,10 +104,10 @@ namespace CosmicIntern
             { Finish(); return; }
             body.anchoredPosition += Vector2.up * scrollSpeed * Time.unscaledDeltaTime;
             /// The last line has left the top of the screen.
-            var panel = ((RectTransform)transform).rect.height;
+            var screenHeight = ((RectTransform)transform).rect.height;
             // The extra 40 units make sure the last line has fully cleared the top before
             // finishing.
-            if (body.anchoredPosition.y > panel + height + 40) Finish();
+            if (body.anchoredPosition.y > screenHeight + height + 40) Finish();
         }
 
         void Finish()

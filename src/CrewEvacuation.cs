@@ -30,7 +30,7 @@ namespace CosmicIntern
             for (int i = 0; i < game.crew.Count; i++)
             {
                 var member = game.crew[i];
-                // Crew already gone, evacuating or not aboard are not sent again.
+                // Crew that have left are skipped; Evacuate itself ignores those already in a pod.
                 if (!member || !member.Aboard) continue;
                 // Steps of 2.4 radians spread the crew around the point, and alternating half and
                 // full radius keeps neighbours apart.

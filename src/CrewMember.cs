@@ -170,9 +170,9 @@ namespace CosmicIntern
             { body.linearVelocity = Vector2.zero; animator.SetBool("Moving", false); return; }
             // Panic animation and waypoint running happen only between game start and end;
             // otherwise the member stands still and picks its nearest waypoint again next time.
-            bool living = game && game.Started && !game.Ended;
-            animator.SetBool("Panic", living);
-            if (!living || waypoints == null || waypoints.Length == 0)
+            bool roundRunning = game && game.Started && !game.Ended;
+            animator.SetBool("Panic", roundRunning);
+            if (!roundRunning || waypoints == null || waypoints.Length == 0)
             { Move(Vector2.zero); runningRoute = false; return; }
             if (!runningRoute)
             {

@@ -297,7 +297,7 @@ namespace CosmicIntern
             float bubbleClock = 0;
             // Pods leave 0.3 seconds apart: each shakes for 0.6 seconds, then accelerates along
             // the launch direction. With e seconds past the shake the offset is 1.2e + 1.3e², e.g.
-            // 3.8 units after 1 second.
+            // 2.5 units after 1 second.
             for (float t = 0; t < 3.6f; t += Dt)
             {
                 bubbleClock += Dt;
@@ -423,7 +423,7 @@ namespace CosmicIntern
                     bool reactor = reason == Loc.T("reason.Cooling");   // the cooling failure blows up from the hub
                     yield return Intro(reason + "…", game.layout.ringCenter, 30);
                     caption.text = Loc.T(ending == Ending.CrewOnly ? "cut.explodeCaptain" : "cut.explodeAll");
-                    yield return Explosion(reactor ? (Vector2)game.layout.hub : game.layout.ringCenter);
+                    yield return Explosion(reactor ? game.layout.hub : game.layout.ringCenter);
                     yield return Wait(1.2f);
                     break;
                 }
@@ -442,13 +442,13 @@ namespace CosmicIntern
             yield return Intro(Loc.T("cut.saved"), focus, 7);
 
             // confetti falling, bubbles rising
-            float confetti = 0;
+            float confettiClock = 0;
             for (float t = 0; t < 4.2f; t += Dt)
             {
-                confetti += Dt;
-                if (confetti > 0.06f)
+                confettiClock += Dt;
+                if (confettiClock > 0.06f)
                 {
-                    confetti = 0;
+                    confettiClock = 0;
                     var color = Color.HSVToRGB(UnityEngine.Random.value, 0.7f, 1);
                     Spawn(square, focus + new Vector2(UnityEngine.Random.Range(-9f, 9f), 6),
                         new Vector2(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 0.5f)),
@@ -570,7 +570,7 @@ namespace CosmicIntern
                     drag: .4f, gravity: .6f);
             // secondary explosions around it
             for (int i = 0; i < 12; i++) Blast(RandomShipPoint(origin, 14), UnityEngine.Random.Range(5f, 9f));
-            // Bubbles are drawn just under the shards' layer above the smoke.
+            // Bubbles are drawn above the shards and the smoke.
             for (int i = 0; i < 60; i++) Bubble(RandomShipPoint(origin, 22), effectsOrder - 1, 0.15f, 0.6f);
 
             // the flash dies away, the tremor fades out

@@ -5,7 +5,7 @@ namespace CosmicIntern
     using UnityEngine.UI;
 
     // =========================================================================
-    // Procedural sprites and a ground-depth sort for the cutscene
+    // Procedural sprites for the cutscenes, and a ground-depth sort
     // =========================================================================
 
     /// <summary>
@@ -148,7 +148,7 @@ namespace CosmicIntern
     }
 
     /// <summary>
-    /// Sorts a cutscene entity by the height of its ground contact point - the lowest point of its
+    /// Sorts a scene entity by the height of its ground contact point - the lowest point of its
     /// first trigger-free collider - so standing behind a piece of scenery puts the closer one in
     /// front. Foot-level depth sorting is the classic top-down convention.
     /// </summary>
@@ -202,10 +202,10 @@ namespace CosmicIntern
             get
             {
                 // A disabled or missing collider falls back to the transform's pivot height.
-                var candidate = this.foot != null && this.foot.enabled
+                var bottomY = this.foot != null && this.foot.enabled
                     ? this.foot.bounds.min.y
                     : this.transform.position.y;
-                return candidate + this.footOffset;
+                return bottomY + this.footOffset;
             }
         }
 

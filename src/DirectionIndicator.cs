@@ -74,8 +74,8 @@ namespace CosmicIntern
                 var panel = this.GuidePanel();
                 // Compares 2D positions only, so z depth never affects the hide distance.
                 if (panel && this.game.Player
-                    && Vector2.Distance((Vector2)this.game.Player.transform.position,
-                        (Vector2)panel.transform.position) > this.guideHideDistance)
+                    && Vector2.Distance(this.game.Player.transform.position,
+                        panel.transform.position) > this.guideHideDistance)
                 {
                     wanted = panel.transform;
                     caption = Loc.F("guide.panel", panel.panelNumber);
@@ -108,7 +108,7 @@ namespace CosmicIntern
             var onScreen = Mathf.Abs(local.x) < limit.x && Mathf.Abs(local.y) < limit.y;
 
             // Anchored inside the canvas so it stays visible at the screen edge with no clipping.
-            var travel = local;
+            var anchored = local;
             if (!onScreen)
             {
                 // Scales the vector uniformly until it touches the nearer limit, so the arrow
@@ -116,16 +116,16 @@ namespace CosmicIntern
                 // zero on an axis.
                 var scale = Mathf.Min(limit.x / Mathf.Max(0.001f, Mathf.Abs(local.x)),
                     limit.y / Mathf.Max(0.001f, Mathf.Abs(local.y)));
-                travel *= scale;
+                anchored *= scale;
             }
 
             // Small vertical lift above an on-screen target.
             else
             {
-                travel.y += 44f;
+                anchored.y += 44f;
             }
 
-            ((RectTransform)this.transform).anchoredPosition = travel;
+            ((RectTransform)this.transform).anchoredPosition = anchored;
 
             // Off screen the arrow points toward the target; on screen it points down at the
             // target it hovers above.

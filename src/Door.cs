@@ -75,7 +75,7 @@ namespace CosmicIntern
             this.ApplyPose();
         }
 
-        /// <summary>Applies collision and visual geometry from the same eased progress value.</summary>
+        /// <summary>Applies collision and visual geometry from the same closure value, eased for the leaves.</summary>
         private void ApplyPose()
         {
             if (this.barrier)

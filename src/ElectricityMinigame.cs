@@ -58,7 +58,7 @@ namespace CosmicIntern
         public Button[] channels;
         private readonly bool[] on = new bool[4];
         private PowerConfiguration configuration;
-        private float value;
+        private float draw;
         private float stable;
 
         private void Awake()
@@ -109,9 +109,9 @@ namespace CosmicIntern
             this.stable = 0f;
             this.Refresh();
             // Failure is checked only on a toggle, since the draw changes nowhere else.
-            if (this.value <= this.brownoutThreshold || this.value >= this.overloadThreshold)
+            if (this.draw <= this.brownoutThreshold || this.draw >= this.overloadThreshold)
             {
-                this.status.text = Loc.T(this.value <= this.brownoutThreshold ? "power.brownout" : "power.overload");
+                this.status.text = Loc.T(this.draw <= this.brownoutThreshold ? "power.brownout" : "power.overload");
                 this.status.color = Bad;
                 this.Fail();
             }
@@ -120,12 +120,12 @@ namespace CosmicIntern
         private void Refresh()
         {
             // With the default profile and all channels on, the draw is 24+12+22-28+55 = 85.
-            this.value = this.configuration.baseline;
+            this.draw = this.configuration.baseline;
             for (var i = 0; i < 4; i++)
             {
                 if (this.on[i])
                 {
-                    this.value += this.configuration.channels[i];
+                    this.draw += this.configuration.channels[i];
                 }
 
                 this.channels[i].GetComponent<Image>().color = this.on[i] ? Good : Neutral;
@@ -135,7 +135,7 @@ namespace CosmicIntern
             }
 
             // The indicator is clamped to the scale, but the value it shows is not.
-            this.indicator.anchoredPosition = new Vector2((Mathf.Clamp01(this.value / 100f) - .5f) * this.scaleWidth, 0f);
+            this.indicator.anchoredPosition = new Vector2((Mathf.Clamp01(this.draw / 100f) - .5f) * this.scaleWidth, 0f);
         }
 
         /// <summary>Maps a pressed key to its channel index and toggles that channel.</summary>
@@ -150,8 +150,8 @@ namespace CosmicIntern
         {
             // The band is inclusive, and leaving it resets progress to zero rather than pausing
             // it.
-            this.stable = this.value >= this.normalMin && this.value <= this.normalMax ? this.stable + dt : 0f;
-            this.status.text = Loc.F("power.status", this.value.ToString("0"),
+            this.stable = this.draw >= this.normalMin && this.draw <= this.normalMax ? this.stable + dt : 0f;
+            this.status.text = Loc.F("power.status", this.draw.ToString("0"),
                 this.stable.ToString("0.0"), this.stableSeconds.ToString("0.0"));
             if (this.stable >= this.stableSeconds)
             {

@@ -56,7 +56,7 @@ namespace CosmicIntern
     }
 
     /// <summary>
-    /// Values double as indices and key suffixes, as in "state." + system; renaming a member
+    /// Member names double as key suffixes, as in "state." + system; renaming a member
     /// changes which text key it looks up.
     /// </summary>
     public enum SystemId

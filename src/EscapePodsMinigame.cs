@@ -125,8 +125,8 @@ namespace CosmicIntern
         {
             for (var i = 0; i < this.radarTicks.Length; i++)
             {
-                // Tick i sits at i·360/n degrees. With 12 ticks and a 32° width, only the tick
-                // within 16° of the sector lights.
+                // Tick i sits at i·360/n degrees. With 12 ticks and a 32° width, only the ticks
+                // within 16° of the sector light.
                 var on = Mathf.Abs(Mathf.DeltaAngle(i * 360f / this.radarTicks.Length, this.sector)) <= this.sectorWidth / 2f;
                 this.radarTicks[i].color = on ? this.targetColor : this.idleColor;
                 this.radarTicks[i].rectTransform.sizeDelta = on ? this.targetTickSize : this.idleTickSize;

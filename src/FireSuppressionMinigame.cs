@@ -95,11 +95,11 @@ namespace CosmicIntern
 
                 // Only unburnt cells can ignite.
                 var pool = new System.Collections.Generic.List<int>();
-                for (var nine = 0; nine < 9; nine++)
+                for (var cell = 0; cell < 9; cell++)
                 {
-                    if (!this.burnt[nine])
+                    if (!this.burnt[cell])
                     {
-                        pool.Add(nine);
+                        pool.Add(cell);
                     }
                 }
 

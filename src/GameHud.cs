@@ -86,15 +86,15 @@ namespace CosmicIntern
             // An active Power system means the reactor is down.
             bool reactorOnline = !game.systems.IsActive(SystemId.Power);
             bool danger = game.Started && game.timer.Remaining < 60f && !game.Ended;
-            Color amber = new Color(0.91f, 0.89f, 0.84f), gold = new Color(0.91f, 0.68f, 0.39f),
+            Color paper = new Color(0.91f, 0.89f, 0.84f), gold = new Color(0.91f, 0.68f, 0.39f),
                   red = new Color(1f, 0.36f, 0.29f);
 
             timerText.text = !reactorOnline || !game.Started ? "--:--"
                 : game.Won ? Loc.T("hud.safe")
                 : TimeLabel(game.timer.Remaining);
             timerText.color = !reactorOnline ? new Color(0.35f, 0.38f, 0.39f)
-                : danger ? Color.Lerp(red, amber, 0.18f + 0.18f * Mathf.Sin(Time.time * 5f))
-                : amber;
+                : danger ? Color.Lerp(red, paper, 0.18f + 0.18f * Mathf.Sin(Time.time * 5f))
+                : paper;
             timerDisplay.color = new Color(0.055f, 0.065f, 0.07f, 0.94f);
             if (timerCaption)
             {

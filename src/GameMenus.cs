@@ -14,7 +14,7 @@ namespace CosmicIntern
     /// <summary>
     /// The game's whole interface: the start scene shows the main menu over
     /// the sea, and during play the same overlay opens with Escape or the
-    /// top-right pause button, freezing time while it is open. It builds its
+    /// top-centre pause button, freezing time while it is open. It builds its
     /// own UI on Awake, so the scene needs no arranged button objects.
     /// </summary>
     [DefaultExecutionOrder(-200)]
@@ -172,7 +172,7 @@ namespace CosmicIntern
 
             if (IsOpen)
             {
-                // The main and pause pages are the top of their stacks: escape closes them.
+                // Escape does nothing on the main page, resumes from the pause page and goes back elsewhere.
                 if (CurrentPage == "Main")
                     return;
                 if (CurrentPage == "Pause")
@@ -305,7 +305,7 @@ namespace CosmicIntern
             {
                 // From a minigame page it returns to the minigame list, not
                 // to the game: the page was opened from the rules pages.
-                rulesPage = 4;
+                rulesPage = RulesPages - 1;
                 DrawRules();
                 return;
             }
@@ -458,8 +458,8 @@ namespace CosmicIntern
             // Fill and handle each sit in their own area, the classic slider way.
             Image fill = Line(Rect("Fill area", area, Vector2.zero, new Vector2(620, 6)), Vector2.zero, 620, 6, Amber, 0);
             RectTransform slots = Rect("Handle area", area, Vector2.zero, new Vector2(620, 48));
-            // The handle starts with zero height and gets its final size at line 435 after the
-            // slider has placed it.
+            // The handle starts with zero height and gets its final size below, after the slider
+            // has placed it.
             Image ring = Rect("Handle", slots, Vector2.zero, new Vector2(44, 0)).gameObject.AddComponent<Image>();
             ring.sprite = RingSprite();
             ring.color = Paper;
@@ -553,7 +553,7 @@ namespace CosmicIntern
             Heading(Loc.T("rules.title"), new Vector2(-300, 400), 100, 760, TextAnchor.MiddleLeft, false, true);
             Label(page, "Page", new Vector2(520, 400), new Vector2(420, 60), Loc.T("rules.t" + rulesPage) + "   " + Loc.F("rules.page", rulesPage + 1, RulesPages), 34, Amber, TextAnchor.MiddleRight);
 
-            var rows = new List<(object key, string body)>();
+            var rows = new List<(object illustration, string textKey)>();
             // The minigame list is drawn only on the last page; the switch below adds no rows for
             // that page.
             if (rulesPage == RulesPages - 1)
@@ -586,7 +586,7 @@ namespace CosmicIntern
                 // Rows sit 200 units apart starting at y = 200, so three rows cover 200, 0 and
                 // -200.
                 float y = 200 - i * 200;
-                switch (rows[i].key)
+                switch (rows[i].illustration)
                 {
                     // The when guards skip a destroyed or unassigned prefab or sprite, so a
                     // missing illustration leaves only the text row.
@@ -620,7 +620,7 @@ namespace CosmicIntern
                         }
                         break;
                 }
-                Label(page, rows[i].body, new Vector2(90, y), new Vector2(1060, 170), Loc.T(rows[i].body), 30, Paper);
+                Label(page, rows[i].textKey, new Vector2(90, y), new Vector2(1060, 170), Loc.T(rows[i].textKey), 30, Paper);
             }
 
             Item("←", new Vector2(-90, -440), 60, () => { rulesPage = (rulesPage + RulesPages - 1) % RulesPages; DrawRules(); }, TextAnchor.MiddleCenter, 120);
@@ -683,7 +683,7 @@ namespace CosmicIntern
             Label(page, "Rules", new Vector2(230, 20), new Vector2(880, 520), Loc.T("mgrules." + id), 32, Paper);
 
             // Jumps straight to the list page, index 4, like Back does from here.
-            Button toList = Item(Loc.T("rules.toList"), new Vector2(-420, -440), 40, () => { rulesPage = 4; DrawRules(); }, TextAnchor.MiddleLeft, 700);
+            Button toList = Item(Loc.T("rules.toList"), new Vector2(-420, -440), 40, () => { rulesPage = RulesPages - 1; DrawRules(); }, TextAnchor.MiddleLeft, 700);
             BackItem();
             Select(toList);
         }
@@ -870,11 +870,11 @@ namespace CosmicIntern
             }
         }
 
-        static Text Label(Transform parent, string name, Vector2 pos, Vector2 size, string value, int font, Color color, TextAnchor align = TextAnchor.MiddleLeft)
+        static Text Label(Transform parent, string name, Vector2 pos, Vector2 size, string value, int fontSize, Color color, TextAnchor align = TextAnchor.MiddleLeft)
         {
             Text text = Rect(name, parent, pos, size).gameObject.AddComponent<Text>();
             text.font = Font;
-            text.fontSize = font;
+            text.fontSize = fontSize;
             text.text = value;
             text.color = color;
             text.alignment = align;
@@ -882,10 +882,10 @@ namespace CosmicIntern
             // Best fit shrinks a text that does not fit its box, down to half
             // its size (at least 12), and never grows it past the given size.
             text.resizeTextForBestFit = true;
-            // With a 60 font best fit goes down to 30; with a 20 font the floor of 12 applies
-            // instead of 10.
-            text.resizeTextMinSize = Mathf.Max(12, font / 2);
-            text.resizeTextMaxSize = font;
+            // With a 60 font size best fit goes down to 30; with a 20 font size the floor of 12
+            // applies instead of 10.
+            text.resizeTextMinSize = Mathf.Max(12, fontSize / 2);
+            text.resizeTextMaxSize = fontSize;
             return text;
         }
 

@@ -132,8 +132,8 @@ namespace CosmicIntern
             if (scrim) scrim.color = new Color(0f, 0f, 0f, 0.93f);
             Style(hud.resultTitle, hud.resultTitle.rectTransform.anchoredPosition + Vector2.up * 20f, new Vector2(900f, 80f), 50, TextAnchor.MiddleCenter, null, FontStyle.Bold);
             Style(hud.resultDetail, hud.resultDetail.rectTransform.anchoredPosition, new Vector2(760f, 110f), 19, TextAnchor.MiddleCenter, new Color(0.78f, 0.78f, 0.76f));
-            var button = hud.restartButton.GetComponent<Image>();
-            if (button) Round(button, new Color(1f, 1f, 1f, 0.10f));
+            var buttonImage = hud.restartButton.GetComponent<Image>();
+            if (buttonImage) Round(buttonImage, new Color(1f, 1f, 1f, 0.10f));
             var label = hud.restartButton.GetComponentInChildren<Text>();
             if (label)
             {

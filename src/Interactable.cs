@@ -7,7 +7,7 @@ namespace CosmicIntern
         public abstract string Prompt { get; }
         public abstract void Interact(PlayerInteractor player);
         /// <summary>
-        /// Higher values presumably win when several points compete; the default is 0.
+        /// Each point counts as 0.15 units nearer when several points compete; the default is 0.
         /// </summary>
         public virtual int Priority => 0;
         /// <summary>

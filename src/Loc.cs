@@ -7,7 +7,7 @@ namespace CosmicIntern
     /// <summary>
     /// Static lookup for all player-facing text in two languages. The language is resolved lazily,
     /// cached in a static field and saved through PlayerPrefs. Every text call reads Current, so
-    /// the first text request fixes the language for the session.
+    /// the first text request resolves the language.
     /// </summary>
     public static class Loc
     {

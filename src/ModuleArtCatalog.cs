@@ -93,15 +93,15 @@ namespace CosmicIntern
             // Outside play mode, every state flag is false, so the editor shows the calm lamp
             // state.
             bool inPlay = Application.isPlaying && systems;
-            bool power = inPlay && systems.IsActive(SystemId.Power);
-            bool repair = inPlay && systems.IsActive(module.system);
+            bool powerFault = inPlay && systems.IsActive(SystemId.Power);
+            bool faulty = inPlay && systems.IsActive(module.system);
             // A jettisoned cargo module is dimmed and has no alarm.
             bool cargoGone = inPlay && module.system == SystemId.CargoJettison && systems.game && systems.game.CargoLost;
             float now = Application.isPlaying ? Time.time : 0f;
 
             if (alarmLight)
             {
-                bool alarm = repair && systems.game && !systems.game.Ended && !cargoGone;
+                bool alarm = faulty && systems.game && !systems.game.Ended && !cargoGone;
                 alarmLight.enabled = alarm;
                 alarmLight.color = new Color(1f, .025f, .01f);
                 // Cubing the 0..1 pulse sharpens the flash: intensity rests at about 0.15 and
@@ -113,10 +113,10 @@ namespace CosmicIntern
             }
             if (entry == null || !emission || !lampLight) return;
 
-            float baseLamp = repair ? 0.65f + 0.35f * Mathf.Sin(now * 5f) : 0.96f + 0.04f * Mathf.Sin(now * 2f);
-            // Priority: lost cargo first, then power (dimmed to 22%), then the plain lamp value.
-            float intensity = cargoGone ? 0.06f : power ? 0.22f * baseLamp : baseLamp;
-            emission.color = repair ? new Color(1, .18f, .1f, intensity * .8f) : new Color(1, 1, 1, intensity * .8f);
+            float baseLamp = faulty ? 0.65f + 0.35f * Mathf.Sin(now * 5f) : 0.96f + 0.04f * Mathf.Sin(now * 2f);
+            // Priority: lost cargo first, then a power fault (dimmed to 22%), then the plain lamp value.
+            float intensity = cargoGone ? 0.06f : powerFault ? 0.22f * baseLamp : baseLamp;
+            emission.color = faulty ? new Color(1, .18f, .1f, intensity * .8f) : new Color(1, 1, 1, intensity * .8f);
             lampLight.color = entry.lightColor;
             lampLight.intensity = intensity * 0.38f;
         }

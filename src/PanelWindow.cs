@@ -22,8 +22,8 @@ namespace CosmicIntern
         public CommandModuleView[] moduleViews;
 
         /// <summary>
-        /// Frame on which Open ran, so the Esc or slot key press that opened the panel is not
-        /// handled again by Update on that frame.
+        /// Frame on which Open ran, so the E press that opened the panel (E is also a slot key)
+        /// is not handled again by Update on that frame.
         /// </summary>
         int openedFrame;
         CommandModuleView dragged;
@@ -206,7 +206,7 @@ namespace CosmicIntern
                 if (RectTransformUtility.RectangleContainsScreenPoint(slotViews[i].dropArea, screen))
                 {
                     // Swaps with whatever occupies the target; dropping onto the module's own slot
-                    // swaps it with itself.
+                    // changes nothing.
                     Current.SwapModules(Current.SlotOf(module), i);
                     break;
                 }

@@ -81,8 +81,7 @@ namespace CosmicIntern
         bool BehindClosedDoor(Vector2 point)
         {
             Vector2 start = transform.position;
-            Vector2 end = point;
-            int count = Physics2D.Linecast(start, end, new ContactFilter2D().NoFilter(), blockers);
+            int count = Physics2D.Linecast(start, point, new ContactFilter2D().NoFilter(), blockers);
             for (int i = 0; i < count; i++)
             {
                 var door = blockers[i].collider.GetComponentInParent<Door>();

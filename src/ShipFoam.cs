@@ -63,8 +63,8 @@ namespace CosmicIntern
             var min = new Vector2(-86f, -25f);
             var max = new Vector2(-22f, 38f);
             int attempts = 0;
-            // Random points are rejection-sampled against the ship floor, capped at 40 tries per
-            // blob; a small floor can leave fewer than blobCount blobs.
+            // Random points are rejection-sampled against the ship floor, capped at 40 tries a blob
+            // in all; a small floor can leave fewer than blobCount blobs.
             while (blobs.Count < blobCount && attempts++ < blobCount * 40)
             {
                 var p = new Vector2(
@@ -159,7 +159,7 @@ namespace CosmicIntern
                     // filtering at the edge does not blend in dark fringes.
                     if (coverage <= 0f) { pix[y * size + x] = new Color32(255, 255, 255, 0); continue; }
 
-                    const float d = 1f / 128f;
+                    const float d = 1f / size;
                     // Central differences one texel apart, scaled by 6 to make the lumps read more
                     // strongly.
                     var normal = new Vector3((Height(uv - Vector2.right * d) - Height(uv + Vector2.right * d)) * 6f,
@@ -171,12 +171,12 @@ namespace CosmicIntern
                     {
                         // Distance is normalised to the dent radius: below 1 darkens a pocket, and
                         // below 0.3 brightens a small highlight in its middle.
-                        var d2 = (uv - new Vector2(dn.x, dn.y)).magnitude / (dn.z * 0.45f);
-                        if (d2 < 1f) shade -= 0.035f * (1f - d2);
-                        if (d2 < 0.3f) shade += 0.06f;
+                        var dentDistance = (uv - new Vector2(dn.x, dn.y)).magnitude / (dn.z * 0.45f);
+                        if (dentDistance < 1f) shade -= 0.035f * (1f - dentDistance);
+                        if (dentDistance < 0.3f) shade += 0.06f;
                     }
                     shade = Mathf.Clamp01(shade);
-                    pix[y * size + x] = (Color32)new Color(shade * 0.98f, shade * 0.99f, Mathf.Min(1f, shade * 1.01f), coverage);
+                    pix[y * size + x] = new Color(shade * 0.98f, shade * 0.99f, Mathf.Min(1f, shade * 1.01f), coverage);
                 }
             tex.SetPixels32(pix);
             // The texture is made non-readable after upload, so its pixels cannot be read back
@@ -207,7 +207,7 @@ namespace CosmicIntern
             {
                 // Multiplying amount by 1.6 lets the last blob, whose delay is up to 0.6, reach
                 // full size when amount reaches 1, since 1.6 - 0.6 = 1.
-                var local = Mathf.Clamp01((amount * 1.6f - b.delay) / 1f);
+                var local = Mathf.Clamp01(amount * 1.6f - b.delay);
                 var show = visible && local > 0f;
                 if (b.renderer.gameObject.activeSelf != show) b.renderer.gameObject.SetActive(show);
                 if (!show) continue;

@@ -200,7 +200,7 @@ namespace CosmicIntern
                 Gizmos.DrawWireSphere(room.center, 0.4f);
                 var prev = (Vector3)room.center;
                 foreach (var p in room.toHub) { Gizmos.DrawLine(prev, p); prev = p; }
-                Gizmos.DrawLine(prev, (Vector3)hub);
+                Gizmos.DrawLine(prev, hub);
             }
             Gizmos.color = Color.green;
             Gizmos.DrawWireSphere(podBoardingPoint, 0.5f);
@@ -208,8 +208,8 @@ namespace CosmicIntern
             foreach (var a in tubeAngles)
                 for (int s = -1; s <= 1; s += 2)
                 {
-                    var dir = new Vector3(Mathf.Cos((a + s * tubeHalfAngle) * Mathf.Deg2Rad), Mathf.Sin((a + s * tubeHalfAngle) * Mathf.Deg2Rad));
-                    Gizmos.DrawLine(ringCenter + (Vector2)dir * (ringRadius - ringHalfWidth), ringCenter + (Vector2)dir * (ringRadius + ringHalfWidth));
+                    var dir = new Vector2(Mathf.Cos((a + s * tubeHalfAngle) * Mathf.Deg2Rad), Mathf.Sin((a + s * tubeHalfAngle) * Mathf.Deg2Rad));
+                    Gizmos.DrawLine(ringCenter + dir * (ringRadius - ringHalfWidth), ringCenter + dir * (ringRadius + ringHalfWidth));
                 }
         }
     }

@@ -20,13 +20,13 @@ namespace CosmicIntern
 
         void Update()
         {
-            bool power = systems.IsActive(SystemId.Power), lights = systems.IsActive(SystemId.Lights);
+            bool powerFault = systems.IsActive(SystemId.Power), lightsFault = systems.IsActive(SystemId.Lights);
             // Power fault takes precedence over a lights fault for the ambient level.
-            globalLight.intensity = power ? powerFaultIntensity : lights ? lightsFaultIntensity : normalLight;
-            playerLight.enabled = power || lights;
+            globalLight.intensity = powerFault ? powerFaultIntensity : lightsFault ? lightsFaultIntensity : normalLight;
+            playerLight.enabled = powerFault || lightsFault;
             // The radius narrows only for a power fault; it is unused when neither fault is
             // active.
-            playerLight.pointLightOuterRadius = power ? powerVisibilityRadius : localVisibilityRadius;
+            playerLight.pointLightOuterRadius = powerFault ? powerVisibilityRadius : localVisibilityRadius;
             foam.SetActive(systems.IsActive(SystemId.FireSuppression));
             Warning(escapePodWarning, podIndicators, SystemId.EscapePods, preparationColor);
             Warning(sectionDetachWarning, detachIndicators, SystemId.MainSectionDetach, criticalColor);

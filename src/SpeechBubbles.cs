@@ -77,7 +77,7 @@ namespace CosmicIntern
             LateUpdate();   // place it this frame, not next
         }
 
-        /// <summary>Replace the line under the current speaker — lets a typewriter type into the bubble.</summary>
+        /// <summary>Replace the line under the current speaker — lets a line (such as the intro countdown) update in place.</summary>
         public void SetText(string line)
         {
             text.text = line;
@@ -130,9 +130,9 @@ namespace CosmicIntern
                 for (int x = 0; x < size; x++)
                 {
                     // Distance past the inner square on each axis, negative inside it; pixel
-                    // centres sit at +0.5. The literal 20 equals radiusPx.
-                    float dx = Mathf.Max(20 - x - 0.5f, x + 0.5f - (size - radiusPx));
-                    float dy = Mathf.Max(20 - y - 0.5f, y + 0.5f - (size - radiusPx));
+                    // centres sit at +0.5.
+                    float dx = Mathf.Max(radiusPx - x - 0.5f, x + 0.5f - (size - radiusPx));
+                    float dy = Mathf.Max(radiusPx - y - 0.5f, y + 0.5f - (size - radiusPx));
                     float d = Mathf.Sqrt(Mathf.Max(0f, dx) * Mathf.Max(0f, dx) + Mathf.Max(0f, dy) * Mathf.Max(0f, dy));
                     // Alpha falls from 1 to 0 over one pixel at the radius edge, which antialiases
                     // the corner.

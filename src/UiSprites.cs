@@ -27,8 +27,9 @@ namespace CosmicIntern
                 for (int y = 0; y < size; y++)
                     for (int x = 0; x < size; x++)
                     {
-                        // dx and dy are zero outside the corner squares, so d is the distance from
-                        // the corner's circle centre only inside a corner.
+                        // dx is zero outside the left and right strips and dy outside the top and
+                        // bottom ones, so d is the distance from the corner's circle centre only
+                        // inside a corner.
                         float dx = Mathf.Max(0f, Mathf.Max(corner - x - 0.5f, x + 0.5f - (size - corner)));
                         float dy = Mathf.Max(0f, Mathf.Max(corner - y - 0.5f, y + 0.5f - (size - corner)));
                         float d = Mathf.Sqrt(dx * dx + dy * dy);
@@ -69,7 +70,7 @@ namespace CosmicIntern
                         float dy = Mathf.Max(0f, Mathf.Max(corner - y - 0.5f, y + 0.5f - (size - corner)));
                         float d = Mathf.Sqrt(dx * dx + dy * dy);
                         // Pixels within half a pixel of the corner arc get partial alpha, giving
-                        // an antialiased edge; every non-corner pixel has d = 0 and is opaque.
+                        // an antialiased edge; every pixel outside a corner has d below the radius and is opaque.
                         pixels[y * size + x] = new Color(1f, 1f, 1f, Mathf.Clamp01(corner - d + 0.5f));
                     }
                 }

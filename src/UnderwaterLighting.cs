@@ -17,22 +17,22 @@ namespace CosmicIntern
 
         void Update()
         {
-            // In edit mode systems is treated as off, so the editor preview always shows the
-            // unpowered underwater look.
+            // In edit mode no fault counts as active, so the editor preview always shows the
+            // look with neither fault.
             bool play = Application.isPlaying && systems;
-            bool power = play && systems.IsActive(SystemId.Power), lights = play && systems.IsActive(SystemId.Lights);
+            bool powerFault = play && systems.IsActive(SystemId.Power), lightsFault = play && systems.IsActive(SystemId.Lights);
             float t = Application.isPlaying ? Time.time : Time.realtimeSinceStartup;
-            // x is the caustic strength, y the animated time, and z is 1 only while both power and
-            // lights are off.
-            Shader.SetGlobalVector(Water, new Vector4((power || lights) ? 0f : causticStrength, t * waterSpeed, (power || lights) ? 0 : 1, 0f));
+            // x is the caustic strength, y the animated time, and z is 1 only while neither the power
+            // nor the lights fault is active.
+            Shader.SetGlobalVector(Water, new Vector4((powerFault || lightsFault) ? 0f : causticStrength, t * waterSpeed, (powerFault || lightsFault) ? 0 : 1, 0f));
             if (cabinLights == null) return;
             for (int i = 0; i < cabinLights.Length; i++)
             {
                 Light2D light = cabinLights[i]; if (!light) continue;
-                light.intensity = (power || lights) ? 0f : cabinIntensity;
-                // Intensity is already zero when lights alone are on, so the colour only shows
-                // while neither is on.
-                light.color = power ? new Color(.35f, .55f, .7f) : new Color(.5f, .8f, 1f);
+                light.intensity = (powerFault || lightsFault) ? 0f : cabinIntensity;
+                // Intensity is already zero while either fault is active, so the colour only shows
+                // while neither is.
+                light.color = powerFault ? new Color(.35f, .55f, .7f) : new Color(.5f, .8f, 1f);
             }
         }
 
