@@ -89,7 +89,7 @@ namespace CosmicIntern.Example
                 .OrderBy(c => c.sortingOrder)
                 .SelectMany(c => c.GetComponentsInChildren<Graphic>())
                 .Where(g => g.enabled && !Hidden(g.transform)).ToList();
-            var shown = new List<(string, Vector2)>();
+            var shown = new List<(string text, Vector2 centre)>();
             for (var i = 0; i < drawn.Count; i++)
             {
                 if (!(drawn[i] is Text text) || string.IsNullOrWhiteSpace(text.text) || text.color.a <= 0.01f) continue;
@@ -100,7 +100,7 @@ namespace CosmicIntern.Example
                     && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, centre))) continue;
                 shown.Add((text.text.Replace("\r", "").Replace("\n", " / "), centre));
             }
-            return shown.OrderByDescending(t => Math.Round(t.Item2.y)).ThenBy(t => t.Item2.x).ToList();
+            return shown.OrderByDescending(t => Math.Round(t.centre.y)).ThenBy(t => t.centre.x).ToList();
         }
 
         static bool Hidden(Transform t)
@@ -126,14 +126,14 @@ namespace CosmicIntern.Example
         {
             var parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0 || parts[0].StartsWith("#")) return null;
-            float F(int i) => float.Parse(parts[i], CultureInfo.InvariantCulture);
+            float Number(int i) => float.Parse(parts[i], CultureInfo.InvariantCulture);
             switch (parts[0].ToLowerInvariant())
             {
-                case "wait": Wait(F(1)); return null;
+                case "wait": Wait(Number(1)); return null;
                 case "press": Press(Keys(parts[1])[0]); return null;
-                case "hold": Hold(Keys(parts[1]), F(2)); return null;
-                case "click": Click(F(1), F(2)); return null;
-                case "drag": Drag(F(1), F(2), F(3), F(4)); return null;
+                case "hold": Hold(Keys(parts[1]), Number(2)); return null;
+                case "click": Click(Number(1), Number(2)); return null;
+                case "drag": Drag(Number(1), Number(2), Number(3), Number(4)); return null;
                 case "screen": return Screen();
                 case "focus": Focus(parts[1] == "on"); return null;
                 default: return "unknown command: " + line;

@@ -153,7 +153,7 @@ namespace CosmicIntern.Example
             for (int i = 0; i < 16; i++)
             {
                 int column = i % 4, row = i / 4;
-                var image = UiKit.Img("Cell " + i, game.transform, new Vector2((column - 1.5f) * game.cellSpacing, 117f - row * game.cellSpacing), new Vector2(72f, 72f), Neutral, true);
+                var image = UiKit.Img("Cell " + i, game.transform, new Vector2((column - 1.5f) * game.cellSpacing, (1.5f - row) * game.cellSpacing), new Vector2(72f, 72f), Neutral, true);
                 var button = image.gameObject.AddComponent<Button>();
                 button.targetGraphic = image;
                 // "Pipe" with the up, right, down and left arms as its first four children.

@@ -39,7 +39,7 @@ namespace CosmicIntern.Example
         /// <summary>
         /// Where each repair module stands. The main doors' control is inside the command section
         /// next to the doors, so a captain locked in by them can reach it; the rest are spread over
-        /// the rooms near the panel that can switch them on.
+        /// the ship's rooms (each line names its room).
         /// </summary>
         static Vector2 ModulePosition(SystemId id)
         {
@@ -66,7 +66,7 @@ namespace CosmicIntern.Example
 
         public static void Build()
         {
-            // ---------------------------------------------------------------- camera and events
+            // ---------------------------------------------------------------- camera
             var cameraObject = new GameObject("Main Camera", typeof(Camera), typeof(AudioListener), typeof(CameraFollow));
             cameraObject.tag = "MainCamera";
             cameraObject.transform.position = new Vector3(CaptainStart.x, CaptainStart.y, -10f);
@@ -535,8 +535,7 @@ namespace CosmicIntern.Example
         /// <summary>A blank sprite renderer at a world position, scaled to the given size in world units.</summary>
         static SpriteRenderer SpriteAt(Transform parent, string name, Vector2 position, Vector2 size, Color color, int order)
         {
-            var go = Node(name, parent, position);
-            return Dress(go, size, color, order);
+            return Dress(Node(name, parent, position), size, color, order);
         }
 
         /// <summary>A blank sprite renderer at a local position under its parent.</summary>

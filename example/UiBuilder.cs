@@ -324,7 +324,7 @@ namespace CosmicIntern.Example
             return button;
         }
 
-        /// <summary>Stretches a text over its parent.</summary>
+        /// <summary>Stretches a part over its parent.</summary>
         internal static T Filling<T>(T part) where T : Component
         {
             var rect = (RectTransform)part.transform;

@@ -18,7 +18,7 @@ namespace CosmicIntern.Tests
         static Text TextOf(string text) =>
             Object.FindObjectsByType<Text>(FindObjectsInactive.Include).First(t => t.text == text);
 
-        /// <summary>Drags a settings slider (620 wide, centred at x 1130) to the fraction t of its track.</summary>
+        /// <summary>Drags a settings slider (620 wide, centred at x 1130) from the fraction <paramref name="from"/> of its track to <paramref name="to"/>.</summary>
         static void Slide(string row, float from, float to)
         {
             float y = Where(row).y;
@@ -124,8 +124,8 @@ namespace CosmicIntern.Tests
                 Assert.Contains(entry.Title, Lines);
                 Assert.Contains(entry.Description, Lines);
             }
-            Color Title(string id) => Object.FindObjectsByType<Text>().Single(t => t.name == id + " title").color;
-            var locked = Title("precious");
+            Color TitleColor(string id) => Object.FindObjectsByType<Text>().Single(t => t.name == id + " title").color;
+            var locked = TitleColor("precious");
 
             Click(Back);
             AchievementStore.Unlock("precious");
@@ -133,8 +133,8 @@ namespace CosmicIntern.Tests
             Click("ACHIEVEMENTS");
             Host.Wait(0.2f);
             Assert.Contains("1 / 7", Lines);
-            Assert.NotEqual(locked, Title("precious"));
-            Assert.Equal(locked, Title("chimney_sweep"));
+            Assert.NotEqual(locked, TitleColor("precious"));
+            Assert.Equal(locked, TitleColor("chimney_sweep"));
         }
 
         [Fact]

@@ -40,13 +40,13 @@ namespace CosmicIntern.Tests
         {
             var gravity = Open<GravityMinigame>(SystemId.Gravity);
             Assert.Contains("HOLD IN THE ZONE / 3.0s", Screen);   // the rules book's three seconds
-            Vector2 ball = gravity.ball.anchoredPosition, zone = gravity.safeZone.anchoredPosition;
+            Vector2 lastBall = gravity.ball.anchoredPosition, lastZone = gravity.safeZone.anchoredPosition;
             for (int frame = 0; frame < 900 && game.minigames.IsOpen; frame++)
             {
                 Vector2 b = gravity.ball.anchoredPosition, z = gravity.safeZone.anchoredPosition;
                 // Steer towards the zone, braking by the ball's speed relative to it.
-                var push = (z - b) * 4f + (z - zone - (b - ball)) * 60f * 0.9f;
-                ball = b; zone = z;
+                var push = (z - b) * 4f + (z - lastZone - (b - lastBall)) * 60f * 0.9f;
+                lastBall = b; lastZone = z;
                 EngineHost.SetKey(Key.D, push.x > 5f);
                 EngineHost.SetKey(Key.A, push.x < -5f);
                 EngineHost.SetKey(Key.W, push.y > 5f);
@@ -209,8 +209,8 @@ namespace CosmicIntern.Tests
             game = Play();
             game.systems.Activate(id);
             var module = UnityEngine.Object.FindObjectsByType<RepairModule>().First(m => m.system == id);
-            var captain = Find<PlayerMovement>().GetComponent<Rigidbody2D>();
-            captain.position = captain.transform.position = module.transform.position - new Vector3(0f, 1f, 0f);
+            var captainBody = Find<PlayerMovement>().GetComponent<Rigidbody2D>();
+            captainBody.position = captainBody.transform.position = module.transform.position - new Vector3(0f, 1f, 0f);
             Host.Wait(0.1f);
             Press(Key.E);
             Assert.True(game.minigames.WaitingForStart);

@@ -89,13 +89,13 @@ namespace CosmicIntern.Tests
         {
             // The section detach module stands in the passage just outside the doors.
             var game = Play();
-            var door = Find<Door>().transform.position.x;
+            var doorX = Find<Door>().transform.position.x;
             Place(new Vector2(-43f, 7f));
             game.systems.Activate(SystemId.MainSectionDetach);
             game.systems.Activate(SystemId.MainDoors);
             Host.Wait(0.7f);
             Hold(Key.A, 0.5f);
-            Assert.True(At.x > door, "walked through the closed doors to " + At);
+            Assert.True(At.x > doorX, "walked through the closed doors to " + At);
             Assert.DoesNotContain("E  CANCEL THE DETACH", Screen);
             Press(Key.E);
             Host.Wait(0.05f);
@@ -110,7 +110,7 @@ namespace CosmicIntern.Tests
             Press(Key.Escape);
             Host.Wait(0.1f);
             Hold(Key.A, 0.6f);
-            Assert.True(At.x < door, "the open doors stopped the captain at " + At);
+            Assert.True(At.x < doorX, "the open doors stopped the captain at " + At);
         }
 
         [Fact]
@@ -344,19 +344,19 @@ namespace CosmicIntern.Tests
             Host.Wait(0.05f);
             Assert.All(streaks, band => Assert.True(band.enabled));
 
-            var warnings = new[] { (SystemId.EscapePods, effects.escapePodWarning, effects.podIndicators[0]),
-                (SystemId.MainSectionDetach, effects.sectionDetachWarning, effects.detachIndicators[0]),
-                (SystemId.CargoJettison, effects.cargoWarning, effects.cargoIndicators[0]) };
+            var warnings = new[] { (id: SystemId.EscapePods, warning: effects.escapePodWarning, lamp: effects.podIndicators[0]),
+                (id: SystemId.MainSectionDetach, warning: effects.sectionDetachWarning, lamp: effects.detachIndicators[0]),
+                (id: SystemId.CargoJettison, warning: effects.cargoWarning, lamp: effects.cargoIndicators[0]) };
             foreach (var (id, warning, _) in warnings)
             {
                 Assert.False(warning.activeSelf);
                 systems.Activate(id);
             }
             Host.Wait(0.05f);
-            var before = warnings.Select(w => w.Item3.color).ToArray();
+            var before = warnings.Select(w => w.lamp.color).ToArray();
             Host.Wait(0.1f);
             for (var i = 0; i < warnings.Length; i++)
-                Assert.True(warnings[i].Item2.activeSelf && !warnings[i].Item3.color.Equals(before[i]), "no pulse for " + warnings[i].Item1);
+                Assert.True(warnings[i].warning.activeSelf && !warnings[i].lamp.color.Equals(before[i]), "no pulse for " + warnings[i].id);
 
             foreach (var module in All<RepairModule>())
             {
@@ -372,7 +372,7 @@ namespace CosmicIntern.Tests
             Assert.Equal(1f, effects.globalLight.intensity);
             Assert.False(effects.playerLight.enabled || effects.foam.activeSelf);
             Assert.All(streaks, band => Assert.False(band.enabled));
-            Assert.All(warnings, w => Assert.False(w.Item2.activeSelf));
+            Assert.All(warnings, w => Assert.False(w.warning.activeSelf));
             Assert.All(All<ModuleArtwork>(), art => Assert.False(art.alarmLight.enabled));
         }
 

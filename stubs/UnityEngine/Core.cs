@@ -381,12 +381,12 @@ namespace UnityEngine
         internal static int exceptions;
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        internal static MethodInfo Method(Type type, string name, int parameters = 0)
+        internal static MethodInfo Method(Type type, string name, int parameterCount = 0)
         {
             if (methods.TryGetValue((type, name), out var found)) return found;
             for (var t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameters);
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == parameterCount);
             return methods[(type, name)] = found;
         }
 

@@ -274,7 +274,7 @@ namespace UnityEngine
         public bool ignoreListenerPause { get; set; }
         public float spatialBlend { get; set; }
         public bool isPlaying => !paused && (playing || shots.Count > 0);
-        /// <summary>Every clip started on this source since boot, in order (for the host and tests).</summary>
+        /// <summary>Every clip started on this source since it was made, in order (for the host and tests).</summary>
         public readonly List<AudioClip> played = new List<AudioClip>();
 
         void Awake() { sources.Add(this); }

@@ -34,7 +34,8 @@ namespace UnityEngine
             return Math.Abs(d.x) <= e.x && Math.Abs(d.y) <= e.y;
         }
 
-        internal abstract float Enter(Vector2 a, Vector2 b);
+        /// <summary>The fraction along a to b where the segment first meets the collider (0 if a is inside), or -1 if it misses.</summary>
+        internal abstract float EntryFraction(Vector2 a, Vector2 b);
 
         public Bounds bounds => new Bounds(Center, Extents * 2);
         public abstract Vector2 ClosestPoint(Vector2 position);
@@ -62,7 +63,7 @@ namespace UnityEngine
             return Math.Abs(d.x) < e.x && Math.Abs(d.y) < e.y;
         }
 
-        internal override float Enter(Vector2 a, Vector2 b)
+        internal override float EntryFraction(Vector2 a, Vector2 b)
         {
             Vector2 min = Center - Extents, max = Center + Extents, d = b - a;
             float t0 = 0, t1 = 1;
@@ -99,7 +100,7 @@ namespace UnityEngine
             return (nearest - c).magnitude < Radius || other is CircleCollider2D o && (o.Center - c).magnitude < Radius + o.Radius;
         }
 
-        internal override float Enter(Vector2 a, Vector2 b)
+        internal override float EntryFraction(Vector2 a, Vector2 b)
         {
             Vector2 d = b - a, f = a - Center;
             float A = Vector2.Dot(d, d), B = 2 * Vector2.Dot(f, d), C = Vector2.Dot(f, f) - Radius * Radius;
@@ -197,7 +198,7 @@ namespace UnityEngine
             var hits = new Dictionary<Collider2D, float>();
             foreach (var c in All.Where(c => contactFilter.useTriggers || !c.isTrigger))
             {
-                var t = c.Enter(start, end);
+                var t = c.EntryFraction(start, end);
                 if (t >= 0) hits[c] = t * (end - start).magnitude;
             }
             return Fill(hits, results);
